@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using com.renvavo.amaze.dictionary;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.screens;
 namespace com.renvavo.amaze.datatypes

@@ -6,8 +6,6 @@ using com.renvavo.amaze.datatypes;
 using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze.multimedia.audio;
 using com.renvavo.amaze.multimedia.image;
-using com.renvavo.amaze.multimedia.video;
-using com.renvavo.amaze.net.http;
 using com.renvavo.amaze.uiitems;
 using com.renvavo.util;
 

@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 
-using com.renvavo.amaze.business;
 using com.renvavo.amaze.storage;
 using com.renvavo.amaze.multimedia.audio;
-using com.renvavo.amaze.multimedia.video;
-using com.renvavo.amaze.urleventmessages;
 
 using com.renvavo.util;
 

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze;
-using com.renvavo.amaze.fsms;
 using com.renvavo.util;
 
 namespace com.renvavo.amaze.engine

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using com.renvavo.amaze;
 using com.renvavo.amaze.storage;
 using com.renvavo.amaze.dataitems;
-using com.renvavo.amaze.fsms;
 using com.renvavo.util;
 
 namespace com.renvavo.amaze.engine

@@ -7,7 +7,6 @@ namespace com.renvavo.amaze.engine
 	using com.renvavo.amaze.dataitems;
 	using com.renvavo.amaze.datatypes;
 	using com.renvavo.amaze.multimedia.image;
-	using com.renvavo.amaze.multimedia.video;
 	using com.renvavo.util;
 	
 	public class LLPManager

@@ -6,25 +6,14 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Threading;
 
-using com.renvavo.infra.util;
-using com.renvavo.infra.communication.tcp;
-using com.renvavo.infra.communication.sms;
 using com.renvavo.infra.lntimer;
 using com.renvavo.infra.location.api;
-using com.renvavo.infra.location.positioning;
-using com.renvavo.infra.communication.connector;
-using com.renvavo.infra.communication.gps;
 using com.renvavo.infra.ui;
 
 using com.renvavo.amaze.screens;
-using com.renvavo.amaze.comm.methods;
-using com.renvavo.amaze.comm.streams.sponsor;
 using com.renvavo.amaze.uiitems;
 using com.renvavo.amaze.storage;
-using com.renvavo.amaze.routing;
 using com.renvavo.amaze.dataitems;
-using com.renvavo.amaze.advertising;
-using com.renvavo.amaze.crashreports;
 
 namespace com.renvavo.amaze.engine
 {

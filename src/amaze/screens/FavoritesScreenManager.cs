@@ -5,7 +5,6 @@ using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.uiitems;
 using com.renvavo.infra.ui;
-using com.renvavo.amaze.common;
 using com.renvavo.amaze.storage;
 
 namespace com.renvavo.amaze.screens

@@ -4,7 +4,6 @@ namespace com.renvavo.amaze.screens
     using util = com.renvavo.amaze.datadownload.util;
     using com.renvavo.amaze.engine;
     using com.renvavo.amaze.dataitems;
-    using com.renvavo.amaze.datadownload.mapdownload;
     using com.renvavo.util;
 
     using System;

@@ -4,17 +4,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.WindowsMobile.PocketOutlook;
 using com.renvavo.amaze.engine;
-using com.renvavo.amaze.gui.screens.settings;
-using com.renvavo.amaze.data;
 using com.renvavo.amaze.multimedia.image;
-using com.renvavo.amaze.multimedia.sound;
-using com.renvavo.amaze.routemonitor;
-using com.renvavo.amaze.tasks.gpsmanagement;
-using com.renvavo.infra.aflw;
-using com.renvavo.infra.http;
 using com.renvavo.infra.ui;
-using com.renvavo.infra.utils;
-using TheElements.PerfHelperWM;
 using Microsoft.WindowsCE.Forms;
 
 

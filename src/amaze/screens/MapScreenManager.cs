@@ -10,7 +10,6 @@ using com.renvavo.amaze.multimedia.audio;
 using com.renvavo.amaze.storage;
 using com.renvavo.amaze.uiitems;
 using com.renvavo.util;
-using com.renvavo.amaze.uiitems.options;
 using com.renvavo.infra.ui;
 using com.renvavo.infra.location.api;
 

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using com.renvavo.amaze.engine;
 using com.renvavo.infra.ui;
 using com.renvavo.amaze.multimedia.image;
-using com.renvavo.amaze.multimedia.resources;
 using com.renvavo.amaze.dataitems;
 
 namespace com.renvavo.amaze.screens

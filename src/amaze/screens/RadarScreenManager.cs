@@ -2,16 +2,11 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using com.renvavo.amaze.engine;
-using com.renvavo.amaze.fsm;
 using com.renvavo.infra.ui;
-using com.renvavo.infra.maps;
-using com.renvavo.infra.types;
 using com.renvavo.amaze.multimedia.image;
 using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze.storage;
-using com.renvavo.amaze.sensors;
 using com.renvavo.amaze.uiitems;
-using com.renvavo.infra.device;
 using com.renvavo.util;
 using com.renvavo.amaze.tbt;
 

@@ -7,11 +7,7 @@ namespace com.renvavo.amaze.screens
 	using com.renvavo.amaze.dataitems;
 	using com.renvavo.amaze.engine;
 	using com.renvavo.amaze.multimedia.image;
-	using com.renvavo.amaze.multimedia.sounds;
 	using com.renvavo.infra.ui;
-	using com.renvavo.amaze.engine.providerrequests;
-	using com.renvavo.infra.geo;
-	using com.renvavo.ui;
 	using com.renvavo.util;
 	using com.renvavo.amaze.uiitems;
 

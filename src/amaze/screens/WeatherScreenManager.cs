@@ -5,7 +5,6 @@ using com.renvavo.infra.ui;
 using com.renvavo.amaze.datatypes;
 using com.renvavo.amaze.dataitems;
 using com.renvavo.infra.location.api;
-using com.renvavo.amaze.network;
 using System.Drawing;
 using com.renvavo.amaze.storage;
 

@@ -7,7 +7,6 @@ using com.renvavo.util;
 using System.Drawing;
 using System;
 using System.Drawing.Imaging;
-using com.renvavo.amaze.navigation.LogicLayer.NavigationDataTypes;
 
 namespace com.renvavo.amaze.storage
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using com.renvavo.amaze.engine;
-using com.renvavo.amaze.utils;
 
 namespace com.renvavo.amaze.uiitems
 {

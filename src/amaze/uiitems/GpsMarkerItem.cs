@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.multimedia.image;
-using com.renvavo.amaze.utils;
 using com.renvavo.infra.ui;
 
 namespace com.renvavo.amaze.uiitems

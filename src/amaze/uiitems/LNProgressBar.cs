@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using com.renvavo.amaze.multimedia.image;
 using com.renvavo.infra.ui;
-using com.renvavo.mapengine;
 
 namespace com.renvavo.amaze.uiitems
 {

@@ -5,8 +5,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using com.renvavo.infra.ui;
-using com.renvavo.netmap;
-using com.renvavo.mapengine;
 using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.screens;

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using com.renvavo.amaze.comm;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.multimedia.image;
 using com.renvavo.amaze.screens;

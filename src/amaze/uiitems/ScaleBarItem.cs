@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.multimedia.image;
-using com.renvavo.amaze.comm;
 
 namespace com.renvavo.amaze.uiitems
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze.multimedia.image;
-using com.renvavo.amaze.presentation;
 using com.renvavo.amaze.screens;
 using com.renvavo.util;
 using com.renvavo.infra.ui;

@@ -8,7 +8,6 @@ using com.renvavo.amaze.multimedia.image;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.screens;
 using com.renvavo.infra.ui;
-using com.renvavo.infra.system;
 using com.renvavo.infra.lntimer;
 using com.renvavo.infra.location.api;
 

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using com.renvavo.amaze;
 using com.renvavo.amaze.engine;
-using com.renvavo.amaze.interfaces.controls;
 using com.renvavo.amaze.multimedia.image;
 
 namespace com.renvavo.infra.ui

@@ -1,7 +1,6 @@
 using System;
 
 using com.renvavo.amaze.engine;
-using com.renvavo.amaze.netclient;
 
 namespace com.renvavo.infra.location.api
 {
