@@ -100,6 +100,21 @@ namespace com.renvavo.amaze.dataitems
 		/// Index for the fixed phone number
 		/// </summary>
 		public const int FIXED_PHONE_NUMBER = 110;
+
+		/// <summary>
+		/// Other names of the state key, street prefix and house number fields
+		/// </summary>
+		public const int STATE = STATE_KEY;
+		public const int STREET_PRE_DIR = STREET_PREFIX;
+		public const int STREET_NUM = HOUSE_NUMBER;
+
+		/// <summary>
+		/// Fields of a point of interest query (see PoiItem): the text the search is named by,
+		/// the phone number and the provider
+		/// </summary>
+		public const int NAV_ID = PoiItem.BUSINESS_NAME;
+		public const int PHONE = PoiItem.PHONE_NUMBER;
+		public const int PROVIDER_ID = PoiItem.PROVIDER_ID;
 		
 		/// <summary>
 		/// Holds NUMBER_OF_FIELDS entries indexed by the constants above; every constructor fills

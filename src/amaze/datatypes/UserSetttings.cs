@@ -7,6 +7,7 @@ namespace com.renvavo.amaze.datatypes
     using com.renvavo.amaze.storage;
     using com.renvavo.infra.ui;
     using com.renvavo.util;
+    using Version = com.renvavo.amaze.engine.Version;
     
     //-----------------------------------------------------------------------
     public class UserSetttings :Serializable

@@ -50,6 +50,18 @@ namespace com.renvavo.amaze.engine
 		public const int ADV_GEO_OBJECT_ID = 24;
 		public const int ADV_PROVIDER_ID = 25;
 
+		// sponsorship fields, by the names the data manager uses
+		public const int FIELD_SPONSORSHIP_ID = ADV_GEO_OBJECT_ID;
+		public const int FIELD_PROVIDER_ID = ADV_PROVIDER_ID;
+		public const int FIELD_NAME = SPONSOR_NAME;
+		public const int FIELD_PHONE = SPONSOR_PHONE;
+		public const int FIELD_BROWSE_URL = SPONSOR_CLICKTHROUGH_URL;
+		public const int FIELD_BUBBLE_ADD = SPONSOR_MESSAGE;
+		public const int FIELD_VIDEO_URL = SPONSOR_VIDEO_URL;
+		public const int FIELD_AUDIO_URL = SPONSOR_AUDIO_URL;
+		public const int FIELD__PORTRAIT_SPONSORSHIP_URL = SPONSOR_IMAGE_URL_PORTRAIT;
+		public const int FIELD__LANDSCAPE_SPONSORSHIP_URL = SPONSOR_IMAGE_URL_LANDSCAPE;
+
 
 		/// <summary>
 		/// Must stay one above the highest field index, or fields will not fit in the array.

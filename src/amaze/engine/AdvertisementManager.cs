@@ -6,12 +6,44 @@ using com.renvavo.amaze.multimedia.audio;
 
 using com.renvavo.util;
 
-using ParsedResponse = com.renvavo.amaze.business.ParsedResponse;
+using ParsedResponse = com.renvavo.amaze.engine.ParsedResponse;
 
 namespace com.renvavo.amaze.engine
 {
     public class AdvertisementManager
     {
+        /// <summary>
+        /// Names used below for the ad's field indexes, the slots of getEnabled and the report
+        /// fields an action updates.
+        /// </summary>
+        private static class Response
+        {
+            public const int REPORT_ITEM_ACTION_EXPOSED = ReportItem.ADVERTISEMENT_EXPOSURE_COUNT;
+            public const int REPORT_ITEM_ACTION_WEB = ReportItem.ADVERTISEMENT_CLICK_THROUGH_COUNT;
+            public const int REPORT_ITEM_ACTION_MAP = ReportItem.ON_MAP;
+
+            public static class OBJECT_FIELDS
+            {
+                public const int OBJECT_FIELD_2 = Advertisement.ADV_DESCRIPTION;
+                public const int OBJECT_FIELD_4 = Advertisement.ADV_MAX_EXPOSE_TIMES;
+                public const int OBJECT_FIELD_6 = Advertisement.ADV_LIVE_TIME;
+                public const int OBJECT_FIELD_7 = Advertisement.ADV_PHONE;
+                public const int OBJECT_FIELD_8 = Advertisement.ADV_AUDIO_URL;
+                public const int OBJECT_FIELD_10 = Advertisement.ADV_VIDEO_URL;
+                public const int OBJECT_FIELD_12 = Advertisement.ADV_BROWSE_URL;
+                public const int OBJECT_FIELD_24 = Advertisement.ADV_GEO_OBJECT_ID;
+
+                // Slots of getEnabled, in the order its callers read them.
+                public const int ADV_MENU_DESCRIPTION = 0;
+                public const int ADV_MENU_MAP = 1;
+                public const int ADV_MENU_VIDEO = 2;
+                public const int ADV_MENU_SOUND = 3;
+                public const int ADV_MENU_BROWSER = 4;
+                public const int ADV_MENU_PUBLISHER = 5;
+                public const int ADV_MENU_LENGTH = 6;
+            }
+        }
+
         private bool hasOnlineAds;
         private bool isRenewAdsRequestSent;
         private bool isNotifyToCheckAdvertisementHideCondition;

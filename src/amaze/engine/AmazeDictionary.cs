@@ -472,6 +472,70 @@ namespace com.renvavo.amaze.engine
 		public const String ShortcutTooltipGlobeView = "tt-globeView";
 
 		/// <summary>
+		/// Keys of the regional defaults in the DEFAULT_REGIONAL_SETTINGS resource.
+		/// </summary>
+		public const String DEFAULT_LANG_KEY = LLPConstants.DEFAULT_LANGUAGE;
+		public const String DEFAULT_SOUND_KEY = LLPConstants.DEFAULT_SOUND;
+
+		/// <summary>
+		/// Keys of the premium and provisioning table (resources 64 and 78).
+		/// </summary>
+		public const String KEY_MESSAGE = Consts.MESSAGE;
+		public const String KEY_BROWSE_BUTTON = Consts.LINK_BUTTON;
+		public const String KEY_BROWSE_URL = Consts.SUBSCRIBE_LINK;
+		public const String KEY_CALLING_PAY_BUTTON = Consts.CALLING_PHONE_NUMBER_BUTTON;
+		public const String KEY_CALLING_PAY_PHONE_NUMBER = Consts.CALLING_PHONE_NUMBER;
+		public const String KEY_PREMIUM_SMS_BUTTON = Consts.SMS_BUTTON;
+		public const String KEY_SUBSCRIBE_SMS_BUTTON = Consts.SUBSCRIBE_SMS_BUTTON;
+		public const String KEY_SUBSCRIBE_SMS_MESSAGE = Consts.SUBSCRIBE_SMS_MESSAGE;
+		public const String KEY_SUBSCRIBE_SMS_WORD = Consts.SUBSCRIBE_SMS_WORD;
+		public const String KEY_SUBSCRIBE_SMS_NUMBER = Consts.SUBSCRIBE_SMS_NUMBER;
+		public const String KEY_AFTER_SUBSCRIBE_MESSAGE = Consts.AFTER_SUBSCRIBE_MESSAGE;
+		public const String KEY_UNSUBSCRIBE_SMS_BUTTON = Consts.UNSUBSCRIBE_SMS_BUTTON;
+		public const String KEY_UNSUBSCRIBE_SMS_MESSAGE = Consts.UNSUBSCRIBE_SMS_MESSAGE;
+		public const String KEY_UNSUBSCRIBE_SMS_WORD = Consts.UNSUBSCRIBE_SMS_WORD;
+		public const String KEY_UNSUBSCRIBE_SMS_NUMBER = Consts.UNSUBSCRIBE_SMS_NUMBER;
+		public const String KEY_AFTER_UNSUBSCRIBE_MESSAGE = Consts.AFTER_UNSUBSCRIBE_MESSAGE;
+		public const String KEY_RETRIEVE_PASSWORD_SMS_BUTTON = Consts.RETRIEVE_PASSWORD_BUTTON;
+		public const String KEY_RETRIEVE_PASSWORD_SMS_MESSAGE = Consts.RETRIEVE_PASSWORD_SMS_MESSAGE;
+		public const String KEY_RETRIEVE_PASSWORD_SMS_WORD = Consts.RETRIEVE_PASSWORD_SMS_WORD;
+		public const String KEY_RETRIEVE_PASSWORD_SMS_NUMBER = Consts.RETRIEVE_PASSWORD_SMS_NUMBER;
+		public const String KEY_AFTER_RETRIEVE_PASSWORD_MESSAGE = Consts.AFTER_RETRIEVE_PASSWORD_MESSAGE;
+
+		/// <summary>
+		/// Keys of screen titles and menu texts, grouped for the help screens.
+		/// </summary>
+		public static class Titles
+		{
+			public const String THlp = TagTHlp;
+			public const String TTerms = TagTTerms;
+			public const String TAbout = TagTAbout;
+			public const String TSearch = TagTSearch;
+			public const String TMap = TagTMap;
+			public const String TRout = TagTRout;
+			public const String speedTrapPin = AmazeDictionary.speedTrapPin;
+			public const String TTools = TagTools;
+			public const String TFavorit = TagTFavorit;
+			public const String TagBVersion = AmazeDictionary.TagBVersion;
+			public const String MMain = TagMMain;
+			public const String NoRslt = TagNoRslt;
+			public const String MoreInfo = TagMoreInfo;
+			public const String RouteNotFound = AmazeDictionary.RouteNotFound;
+			public const String ConfirmNav = AmazeDictionary.ConfirmNav;
+			public const String TMsg = TagTMsg;
+		}
+
+		/// <summary>
+		/// Keys of soft key texts.
+		/// </summary>
+		public static class TextType
+		{
+			public const String BBack = TagBBack;
+			public const String BCont = TagBCont;
+			public const String BMenu = TagBMenu;
+		}
+
+		/// <summary>
 		/// Static, so every reader shares the one table built by the constructor below; it is not
 		/// guarded for concurrent writes while a word list loads.
 		/// </summary>

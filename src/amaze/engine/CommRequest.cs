@@ -55,6 +55,37 @@ namespace com.renvavo.amaze.engine
 		public const Int32 SPEED_TRAPS_FOR_MAP_REQUEST_CODE = 37;
 		public const Int32 REPORT_SPEED_TRAP_CODE = 39;
 
+		/// <summary>
+		/// The request codes under the names the data manager gives them; LLPManager picks the
+		/// RSII parser by these numbers.
+		/// </summary>
+		public const Int32 COMM_REQUEST_CODE_GET_SYNOP_INFORN_MORE = MORE_INFORMATION_REQUEST_CODE;
+		public const Int32 COMM_REQUEST_CODE_GET_SYNOP_INFORMATION = WEATHER_SYNOP_REQUEST_CODE;
+		public const Int32 COMM_REQUEST_CODE_GET_CATEGORY_POIS = CATEGORY_REQUEST_CODE;
+		public const Int32 COMM_REQUEST_CODE_SPONSOR_RESPONSE = SPONSORSHIP_REQUEST_CODE;
+		public const Int32 COMM_REQUEST_CODE_ADVERTISEMENT = ADVERTISEMENT_REQUEST_CODE;
+		public const Int32 COMM_REQUEST_CODE_GET_SPEED_TRAPS_READ = SPEED_TRAPS_REQUEST_CODE;
+		public const Int32 COMM_REQUEST_CODE_GET_SPEED_TRAPS_READ_ON_MAP_RENEW = SPEED_TRAPS_FOR_MAP_REQUEST_CODE;
+		/// <summary>
+		/// Codes of the provisioning requests, which DataManager.handleProvision tells apart.
+		/// </summary>
+		public const Int32 COMM_REQUEST_CODE_IP_CONFIRM_OK = 40;
+		public const Int32 COMM_REQUEST_CODE_IP_CONFIRM_NOK = 41;
+		public const Int32 COMM_REQUEST_CODE_IP_PIN = 42;
+		public const Int32 COMM_REQUEST_CODE_IP_SECRET = 43;
+		public const Int32 COMM_REQUEST_CODE_IP_SECRET_DONE = 44;
+
+		/// <summary>
+		/// Notices about a sound download that keep the download pending. They are sent to the
+		/// screens as reply types, so they follow the last LLPManager.Response value.
+		/// </summary>
+		public const Int32 MAJOR_ERROR_NO_RESPONSE_FROM_SERVER = 48;
+		public const Int32 LOAD_SOUNDS_FINISHED_INVALID_RESOURCE = 49;
+		/// <summary>
+		/// Played as a sound: the SMS prompt (Narrator code_sms).
+		/// </summary>
+		public const Int32 MINOR_ERROR_SERVER_DOWN = (int)com.renvavo.amaze.tbt.Narrator.Code.code_sms;
+
 		////////////////////////////////////////////////////////////////////////
 		// comm request
 		////////////////////////////////////////////////////////////////////////

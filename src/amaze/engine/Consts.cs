@@ -34,7 +34,8 @@ namespace com.renvavo.amaze.engine
         {
             METRIC_SYSTEM = 0,
             IMPERIAL_SYSTEM = 1,
-            COUNT = 2
+            COUNT = 2,
+            METHOD_METERS = METRIC_SYSTEM
         };
         //////////////////////////////////////////////////
         /// CONSTANTES
@@ -162,6 +163,54 @@ namespace com.renvavo.amaze.engine
             VEHICLE_LARGE_TRUCK     = 6,
             VEHICLE_EMERGENCY       = 7
         };
+        //////////////////////////////////////////////////
+        /// <summary>
+        /// A memorized ad report (see ReportManager.memorizeBrowseReportItem): the action it waits
+        /// for, which is the report field a route calculation then counts, and its item type.
+        /// </summary>
+        public enum modeItemView
+        {
+            SEARCH_AD = ReportManagerItem.ADVERTISEMENT_ROUTING_CALC_DONE_TYPE
+        };
+        public enum reportItemType
+        {
+            AD_BROWSE = ReportItem.REPORT_ADVERTISEMENT_TYPE
+        };
+        //////////////////////////////////////////////////
+        /// <summary>
+        /// EXISTING and NOT_EXISTING are the yes and no answers (NON_EXISTING, -1, is "unknown");
+        /// FIRST_INDEX is the first position of an array or string.
+        /// </summary>
+        public const int EXISTING = 1;
+        public const int NOT_EXISTING = 0;
+        public const int FIRST_INDEX = 0;
+        //////////////////////////////////////////////////
+        public const int SUBSCRIBE_BUTTON = SUBSCRIBE;
+        public const int UNSUBSCRIBE_BUTTON = UNSUBSCRIBE;
+        //////////////////////////////////////////////////
+        public const int POI_MODE_NO_POI = LLPConstants.TYPE_GEO;
+        public const int POI_MODE_BY_WHITE_PAGES = LLPConstants.TYPE_WHITE_PAGES;
+        public const int WP_SCREEN_ID = TYPE_SEARCH_VECTOR_WP;
+        //////////////////////////////////////////////////
+        public const int ROUTE_TYPE_REGULAR = ROUTE_TYPE_FASTEST;
+        public const int ROUTE_TYPE_REAL_TIME_TRAFFIC = ROUTE_TYPE_FASTEST_WITH_RTTI;
+        public const int MAP_MODE_ROTATE = HEADUP;
+        public const int MAP_MODE_3D = THREE_D;
+        /// <summary>
+        /// Start speed of the demo drive in meters per second, three speed steps.
+        /// </summary>
+        public const int DEMO_SPEED_FACTOR = 3 * DEMO_ROUTE_SPEED_DELTA_IN_METERS_PER_SECOND;
+        //////////////////////////////////////////////////
+        public const int SPEEDTRAPS_RADIUS = SPEED_TRAPS_REQUEST_RADIUS_IN_METERS;
+        public const int THRESHOLD_SPEEDTRAPS_RENEWING = SPEED_TRAPS_DISTANCE_BEFORE_REQUEST_IN_METERS;
+        public const int MAX_MAP_SPEED_TRAPS_IN_CACHE = SPEED_TRAPS_MAX_SAVED_NUMBER;
+        //////////////////////////////////////////////////
+        /// <summary>
+        /// Outcomes of a sound download that are shown to the screens. Both mean the sound set is
+        /// in place, which the screens take as a finished sound load.
+        /// </summary>
+        public const int SOUND_FILE_ALREADY_EXIST = (int)LLPManager.Response.NOTIFY_SOUND_SAVE_FINISHED;
+        public const int SOUND_LANGUAGE_IS_CHANGED = (int)LLPManager.Response.NOTIFY_SOUND_SAVE_FINISHED;
         //////////////////////////////////////////////////
         private const double PITCH = 45;
         public static double SIN_PITCH = Math.Sin(PITCH_IN_RADIAN);

@@ -2,7 +2,7 @@ namespace com.renvavo.amaze.engine
 {
     using System.Text;
 
-    using Serializable = com.renvavo.amaze.util.Serializable;
+    using Serializable = com.renvavo.amaze.Serializable;
 
     public class Coord : Serializable
     {

@@ -28,6 +28,31 @@ namespace com.renvavo.amaze.engine
     {
 #region Fields
         public static int NEW_SCREEN;
+        /// <summary>
+        /// Map types as the map request sends them: 0 vector, 1 raster, 2 aerial, 3 hybrid.
+        /// </summary>
+        public const int MAP_TYPE_STREETS = 0;
+        public const int MAP_TYPE_RASTER = 1;
+        public const int MAP_TYPE_AERIAL = 2;
+        public const int MAP_TYPE_HYBRID = 3;
+        /// <summary>
+        /// Past the route types the route settings offer (Consts.NUM_OF_ROUTE_TYPES), so a stored
+        /// route type is never a walking route.
+        /// </summary>
+        public const int ROUTE_TYPE_WALKING = Consts.NUM_OF_ROUTE_TYPES;
+        /// <summary>
+        /// Paging of a repeated search: the previous or the next page of the last results.
+        /// </summary>
+        public const int SEARCH_PREV = (int)ProviderData.StatusType.STATUS_PREV;
+        public const int SEARCH_RESULT_FROM_SERVER = (int)ProviderData.StatusType.STATUS_NEXT;
+        /// <summary>
+        /// isFunctionalitySupported's answer for a service the user has.
+        /// </summary>
+        public const int ALLOWED = Consts.EXISTING;
+        public enum FUNC_KIND
+        {
+            NO_FUNCTIONALITY = Consts.ORANGE_USER_NOT_AUTH_FUNCTIONALITY
+        };
         public int msgIdUpdateBrandResources = -1;
         public int msgIdLoadingMedia = -1;
         public int msgIdReginalDataLoaded = -1;
@@ -592,7 +617,7 @@ namespace com.renvavo.amaze.engine
                 }
             }
 
-            if (userSettings.VehicleType == VehicleTypes.VEHICLE_TYPE_FOOT || currentSpeed < 6)
+            if (userSettings.VehicleType == (int)Consts.VehicleTypes.VEHICLE_PEDESTRIANS || currentSpeed < 6)
             {
                 return;
             }
@@ -3149,6 +3174,15 @@ namespace com.renvavo.amaze.engine
             screensSavedData[smId] = dataToSave;
         }
 
+        /// <summary>
+        /// Saves a help text with its title and resource id, in the [text, title, id] form the
+        /// help screen reads back.
+        /// </summary>
+        public void saveScreenData(MainFSM.SCREENS smId, string text, string title, int id)
+        {
+            saveScreenData(smId, new object[] { text, title, id });
+        }
+
         private void initScreenData()
         {
             screensSavedData = new Hashtable();
@@ -4914,7 +4948,7 @@ namespace com.renvavo.amaze.engine
                 case Consts.UNSUBSCRIBE_BUTTON:
                     messageText = StringUtils.getStringFromHash(provisionAndPremiumHash, AmazeDictionary.KEY_AFTER_UNSUBSCRIBE_MESSAGE, false);
                     break;
-                case Consts.RETRIEVE_PASSWORD_BUTTON:
+                case Consts.RETRIEVE:
                     messageText = StringUtils.getStringFromHash(provisionAndPremiumHash, AmazeDictionary.KEY_AFTER_RETRIEVE_PASSWORD_MESSAGE, false);
                     break;
                 default:

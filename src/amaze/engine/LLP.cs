@@ -8,6 +8,16 @@ namespace com.renvavo.amaze.engine
     /// </summary>
     public class LLPError
     {
+        /// <summary>
+        /// Error codes the client acts on. A resource the server does not hold comes back as the
+        /// resource major with the invalid-resource minor; a session that is not authenticated
+        /// as the authentication major with the bad-session minor.
+        /// </summary>
+        public const int MAJOR_ERROR_RESOURCES_GENERAL = LLPConstants.ERR_MAJOR_RESOURCE;
+        public const int MINOR_ERROR_INVALID_RESOURCE = 1;
+        public const int MAJOR_ERROR_AUTHENTICATION = LLPConstants.ERR_MAJOR_AUTHENTICATION;
+        public const int MINOR_ERROR_AUTHENTICATION_BAD_SESSION = LLPConstants.ERR_MINOR_SESSION_NOT_AUTHENTICATED;
+
         private String description;
         private byte major;
         private byte minor;

@@ -74,6 +74,140 @@ namespace com.renvavo.amaze.engine
 		private DataManager dataManager;
 		
 		public const int ROUTE_BLOCK_SIZE = 7;
+
+		/// <summary>
+		/// Resource ids sent in RQRS and read back from RSRS: the LLPConstants ids under the names
+		/// the data manager uses. 0 is the empty entry both resource tables start with.
+		/// </summary>
+		public const int LLP_RESOURCE_NULL = 0;
+		public const int LLP_RESOURCE_ID_ABOUT = LLPConstants.LLP_RESOURCE_ABOUT_ID;
+		public const int LLP_RESOURCE_ID_TERMS_OF_USE = LLPConstants.LLP_RESOURCE_TERMS_ID;
+		public const int LLP_RESOURCE_COUNTRY_CODE = LLPConstants.LLP_RESOURCE_COUNTRIES_ID;
+		public const int LLP_RESOURCE_AERIAL_MAP = LLPConstants.LLP_RESOURCE_HELP_AERIAL_MAP_ID;
+		public const int LLP_RESOURCE_AERIAL_MAP_PROVIDER = LLPConstants.LLP_RESOURCE_AERIAL_MAP_PROVIDER_ID;
+		public const int LLP_RESOURCE_VECTOR_MAP = LLPConstants.LLP_RESOURCE_HELP_VECTOR_MAP_ID;
+		public const int LLP_RESOURCE_MAP_SCALE = LLPConstants.LLP_RESOURCE_HELP_ZOOM_ID;
+		public const int LLP_RESOURCE_ID_SUPPORTED_LANGUAGES = LLPConstants.LLP_RESOURCE_SUPPORTED_LANGUAGES_ID;
+		public const int LLP_RESOURCE_ID_GET_VERSION = LLPConstants.LLP_RESOURCE_VERSION_COMMAND_ID;
+		public const int LLP_RESOURCE_ID_GET_SYSTEM_MESSAGE = LLPConstants.LLP_RESOURCE_GET_SYSTEM_MESSAGE_ID;
+		public const int LLP_RESOURCE_ID_DICTIONARY = LLPConstants.LLP_RESOURCE_DICTIONARY_ID;
+		public const int LLP_RESOURCE_ID_SEARCH_ALL_HELP = LLPConstants.LLP_RESOURCE_SEARCH_ALL_HELP_ID;
+		public const int LLP_RESOURCE_ID_ROUTE_ALL_HELP = LLPConstants.LLP_RESOURCE_ROUTE_ALL_HELP_ID;
+		public const int LLP_RESOURCE_ID_MAP_ALL_HELP = LLPConstants.LLP_RESOURCE_MAP_ALL_HELP_ID;
+		public const int LLP_RESOURCE_ID_TOOLS_ALL_HELP = LLPConstants.LLP_RESOURCE_TOOLS_ALL_HELP_ID;
+		public const int LLP_RESOURCE_ID_POI_SEARCH_ALL_HELP = LLPConstants.LLP_RESOURCE_POI_SEARCH_ALL_HELP_ID;
+		public const int LLP_RESOURCE_ID_SEARCH_ADDRESS_HELP = LLPConstants.LLP_RESOURCE_SEARCH_ADDRESS_HELP_ID;
+		public const int LLP_RESOURCE_ID_SEARCH_IN_CITY_HELP = LLPConstants.LLP_RESOURCE_SEARCH_IN_CITY_HELP_ID;
+		public const int LLP_RESOURCE_ID_SEARCH_AROUND_FAVORITE_HELP = LLPConstants.LLP_RESOURCE_SEARCH_AROUND_FAVORITE_HELP_ID;
+		public const int LLP_RESOURCE_ID_SEARCH_GOLDEN_PAGES_HELP = LLPConstants.LLP_RESOURCE_SEARCH_GOLDEN_PAGES_HELP_ID;
+		public const int LLP_RESOURCE_ID_ROUTE_NEW_HELP = LLPConstants.LLP_RESOURCE_SEARCH_NEW_ROUTE_HELP_ID;
+		public const int LLP_RESOURCE_ID_ROUTE_SETTINGS_HELP = LLPConstants.LLP_RESOURCE_ROUTE_SETTINGS_HELP_ID;
+		public const int LLP_RESOURCE_ID_COUNTRY_CHANGE_HELP = LLPConstants.LLP_RESOURCE_CHANGE_COUNTRY_HELP_ID;
+		public const int LLP_RESOURCE_ID_LANGUAGE_CHANGE_HELP = LLPConstants.LLP_RESOURCE_CHANGE_LANGUAGE_HELP_ID;
+		public const int LLP_RESOURCE_ID_RESULTS_ADDRESS_HELP = LLPConstants.LLP_RESOURCE_RESULTS_ADDRESS_HELP_ID;
+		public const int LLP_RESOURCE_ID_RESULTS_IN_CITY_HELP = LLPConstants.LLP_RESOURCE_RESULTS_IN_CITY_HELP_ID;
+		public const int LLP_RESOURCE_ID_RESULTS_AROUND_FAVORITE_HELP = LLPConstants.LLP_RESOURCE_RESULTS_AROUND_FAVORITE_HELP_ID;
+		public const int LLP_RESOURCE_ID_RESULTS_GOLDEN_PAGES_HELP = LLPConstants.LLP_RESOURCE_RESULTS_GOLDEN_PAGES_HELP_ID;
+		public const int LLP_RESOURCE_ID_RESULTS_ROUTE_INSTRUCTIONS_HELP = LLPConstants.LLP_RESOURCE_RESULTS_ROUTE_INSTRUCTIONS_HELP_ID;
+		public const int LLP_RESOURCE_ID_RESULTS_FAVORITES_HELP = LLPConstants.LLP_RESOURCE_RESULTS_FAVORITES_HELP_ID;
+		public const int LLP_RESOURCE_ID_VECTOR_MAP_PROVIDER = LLPConstants.LLP_RESOURCE_VECTOR_MAP_PROVIDER_ID;
+		public const int LLP_RESOURCE_ID_DICTIONARY_VERSION = LLPConstants.LLP_RESOURCE_DICTIONARY_VERSION_ID;
+		public const int LLP_RESOURCE_DEFAULT_COORDS = LLPConstants.LLP_RESOURCE_DEFAULT_COORD_ID;
+		public const int LLP_RESOURCE_ID_PROVIDER_CLASSIFICATION_LIST = LLPConstants.LLP_RESOURCE_PROVIDER_CLASSIFICATION_LIST_ID;
+		public const int LLP_RESOURCE_GET_AREA_LIST = LLPConstants.LLP_RESOURCE_AREA_LIST_ID;
+		public const int SOUND_URL = LLPConstants.LLP_RESOURCE_SOUNDS_URL_ID;
+		public const int LLP_RESOURCE_BRAND_DATA = LLPConstants.LLP_RESOURCE_BRANDID_DATA_ID;
+		public const int LLP_RESOURCE_SUPPORTED_SOUNDS = LLPConstants.LLP_RESOURCE_SUPPORTED_SOUND_LANGUAGES_ID;
+		public const int LLP_RESOURCE_ID_SUPPORTED_LANGUAGES_VERSION = LLPConstants.LLP_RESOURCE_LANGUAGES_VERSION_ID;
+		public const int LLP_RESOURCE_ID_SUPPORTED_SOUNDS_VERSION = LLPConstants.LLP_RESOURCE_SUPPORTED_SOUND_VERSION_ID;
+		public const int LLP_RESOURCE_ID_WEATHER_HELP = LLPConstants.LLP_RESOURCE_WEATHER_HELP_ID;
+		public const int LLP_RESOURCE_ID_RESULTS_WEATHER_HELP = LLPConstants.LLP_RESOURCE_WEATHER_RESULTS_HELP_ID;
+		public const int LLP_RESOURCE_HYBRID_MAP = LLPConstants.LLP_RESOURCE_HELP_HYBRID_MAP_ID;
+		public const int LLP_RESOURCE_RASTER_MAP = LLPConstants.LLP_RESOURCE_HELP_RASTER_MAP_ID;
+		public const int LLP_RESOURCE_ID_TBT_NAVIGATION_HELP = LLPConstants.LLP_RESOURCE_TBT_NAVIGATION_HELP_ID;
+		public const int LLP_RESOURCE_ID_REGIONAL_SETTINGS_HELP = LLPConstants.LLP_RESOURCE_REGIONAL_SETTINGS_HELP_ID;
+		public const int LLP_RESOURCE_ID_MAP_REGIONAL_SETTINGS_HELP = LLPConstants.LLP_RESOURCE_MAP_REGIONAL_SETTINGS_HELP_ID;
+		public const int LLP_RESOURCE_ID_SMS_SETTINGS_HELP = LLPConstants.LLP_RESOURCE_SMS_SETTINGS_HELP_ID;
+		public const int LLP_RESOURCE_ID_BLUETOOTH_SCAN_HELP = LLPConstants.LLP_RESOURCE_BLUETOOTH_SCAN_HELP_ID;
+		public const int LLP_RESOURCE_ID_LOGIN = LLPConstants.LLP_RESOURCE_LOGIN_ID;
+		public const int LLP_RESOURCE_ID_GENERAL_SETTINGS_HELP = LLPConstants.LLP_RESOURCE_GENERAL_SETTINGS_HELP_ID;
+		public const int LLP_RESOURCE_ID_GPS_STATS_HELP = LLPConstants.LLP_RESOURCE_GPS_STATS_HELP_ID;
+		public const int LLP_RESOURCE_ID_CONSTELLATION_HELP = LLPConstants.LLP_RESOURCE_CONSTELLATION_HELP_ID;
+		public const int LLP_RESOURCE_ID_SATELLITE_SIGNALS_HELP = LLPConstants.LLP_RESOURCE_SATELLITE_SIGNALS_HELP_ID;
+		public const int LLP_RESOURCE_ID_REGISTRATION_RULES = LLPConstants.LLP_REGISTRATION_RULES_HELP_ID;
+		public const int RESOURCE_SOUND_VERSION = LLPConstants.LLP_RESOURCE_SOUND_FILE_VERSION_ID;
+		public const int LLP_RESOURCE_ID_URL_FOR_DOWNLOAD = LLPConstants.LLP_RESOURCE_DOWNLOAD_URL_ID;
+		public const int LLP_RESOURCE_URL_FOR_NEW_USER_CREATION = LLPConstants.LLP_RESOURCE_URL_FOR_NEW_USER_CREATION_ID;
+		public const int LLP_RESOURCE_BRAND_VERSION = LLPConstants.LLP_RESOURCE_BRANDID_VERSION_ID;
+		public const int LLP_RESOURCE_PROVISIONING_AND_PROMOTION = LLPConstants.LLP_RESOURCE_PROVISION_DATA_ID;
+		public const int LLP_RESOURCE_DEFAULT_REGIONAL_SETTINGS = LLPConstants.LLP_RESOURCE_DEFAULT_REGIONAL_SETTINGS_ID;
+		public const int LLP_RESOURCE_BRAND_EXONYMS = LLPConstants.LLP_RESOURCE_EXONYMS_ID;
+		public const int LLP_RESOURCE_PROVIDERS_RADIUS = LLPConstants.LLP_RESOURCE_PROVIDERS_RADIUS_ID;
+		public const int LLP_RESOURCE_REGION_SERVER_URL = LLPConstants.LLP_RESOURCE_REGION_SERVER_URL_ID;
+		public const int LLP_RESOURCE_ADVERTISEMENT_HELP = LLPConstants.LLP_RESOURCE_ADVERTISEMENT_HELP_ID;
+		public const int LLP_RESOURCE_ID_RADAR_SCREEN_HELP = LLPConstants.LLP_RESOURCE_RADAR_SCREEN_HELP_ID;
+		public const int LLP_RESOURCE_ID_PREMIUM_SERVICES_HELP = LLPConstants.LLP_RESOURCE_PREMIUM_HELP_ID;
+		public const int LLP_RESOURCE_ID_COORDINATE_SCREEN_HELP = LLPConstants.LLP_RESOURCE_COORDINATE_SCREEN_HELP_ID;
+		public const int LLP_RESOURCE_ID_SEARCH_WHITE_PAGES_HELP = LLPConstants.LLP_RESOURCE_SEARCH_WHITE_PAGES_HELP_ID;
+		public const int LLP_RESOURCE_ID_SEARCH_WHITE_REVERSE_PAGES_HELP = LLPConstants.LLP_RESOURCE_SEARCH_REVERSE_WHITE_PAGES_HELP_ID;
+		public const int LLP_RESOURCE_ID_RESULTS_WHITE_PAGES_HELP = LLPConstants.LLP_RESOURCE_RESULTS_WHITE_PAGES_HELP_ID;
+		public const int LLP_RESOURCE_PREMIUM = LLPConstants.LLP_RESOURCE_PREMIUM_ID;
+		/// <summary>
+		/// Requested together with a new sound set and keyed by its own id; it takes the one
+		/// LLPConstants id no other name here uses.
+		/// </summary>
+		public const int LLP_RESOURCE_ID_PREMIUM_NUMBER_ICONS = LLPConstants.LLP_RESOURCE_SOUND_FILES_NAMES_ID;
+
+		/// <summary>
+		/// Download kinds of the media GETs, equal to the CommRequest request types they are sent
+		/// with.
+		/// </summary>
+		public const byte SOUNDS_ARCHIVE = CommRequest.COM_REQ_TYPE_AUDIO_TAR;
+		public const byte ADS_AUDIO = CommRequest.COM_REQ_TYPE_AUDIO_AD;
+		public const byte ADS_VIDEO = CommRequest.COM_REQ_TYPE_VIDEO_AD;
+		public const byte SPONSOR_AUDIO = CommRequest.COM_REQ_TYPE_AUDIO_SPONSORSHIP;
+		public const byte SPONSOR_VIDEO = CommRequest.COM_REQ_TYPE_VIDEO_SPONSORSHIP;
+		public const byte FIELD_SPONSORSHIP_LOGO = CommRequest.COM_REQ_TYPE_SPONSOR_IMAGE;
+
+		/// <summary>
+		/// Route instruction modes: navigation asks for the coordinates and the unformatted
+		/// directions, routing for the formatted directions (see buildLLPOneRouteRequest).
+		/// </summary>
+		public const int ROUTE_MODE_NAVIGATION = 0;
+		public const int ROUTE_MODE_ROUTING = 1;
+		/// <summary>
+		/// Direction indexes asked for in navigation: all of them, from the first to an end index
+		/// past any route's last direction. The end index must not be 0, or none are asked for.
+		/// </summary>
+		public const int ROUTE_INDEX_FROM_VALUE = 0;
+		public const int ROUTE_INDEX_TO_VALUE = 9999;
+		public const int DRIVING_DIRECTIONS_FORMATED = 1;
+		/// <summary>
+		/// First coordinate id of the route line that navigation asks for.
+		/// </summary>
+		public const int DRIVING_DIRECTIONS_NO_HEIGHT_COORDINATION = 0;
+
+		/// <summary>
+		/// Provisioning operations sent in RQPV: 2 accepts the full registration, 1 is the other
+		/// operation a user can start.
+		/// </summary>
+		public const int IP_CONFIRM_OK = 2;
+		public const int IP_CONFIRM_NOK = 1;
+
+		/// <summary>
+		/// Fields of the advertisement and sponsorship requests: the application id prefix of the
+		/// criteria text, the country field of the query item, and the reply formats asked for.
+		/// </summary>
+		public const string FIELD_APPLICATION_ID = LLPConstants.ADV_APP_ID;
+		public const int FIELD_COUNTRY = GeoItem.COUNTRY;
+		public const string RESPONSE_FORMAT_TYPE_MIME = LLPConstants.MIME_TYPE;
+		public const int RESPONSE_FORMAT_TYPE_SPONSORSHIP = LLPConstants.TYPE_SPONSORSHIP;
+
+		/// <summary>
+		/// File names the sponsor logos are saved under.
+		/// </summary>
+		public const string PORTRAIT_TO_SAVE = Consts.SPONSORSHIP_LOGO_FILE_PORTRAIT;
+		public const string LANDSCAPE_TO_SAVE = Consts.SPONSORSHIP_LOGO_FILE_LANDSCAPE;
 		
 		private Hashtable m_responseCodesHash = null;
 		

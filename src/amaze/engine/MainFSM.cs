@@ -237,7 +237,14 @@ namespace com.renvavo.amaze.engine
             SCREEN_HELP_MORE_INFORMATION = 120, SCREEN_HELP_ROUTE = 121, SCREEN_FAVORITE_NAME = 122,
             SCREEN_HELP_ROUTE_DISCLAIMER = 124, SCREEN_PROVISION_DATA = 125, SCREEN_TERMS_OF_USE = 126,
             SCREEN_SALES_AND_BENEFITS = 127, SCREEN_RADAR = 129, SCREEN_MENU_PREMIUM = 128, SCREEN_TERMS_OF_USE_FOR_PREMIUM = 1281, SCREEN_PREMIUM_BY_SMS_MENU = 1282,
-            SCREEN_TEXT = 300
+            SCREEN_TEXT = 300,
+            // Other names of screens above: the main menu, a result or favourite shown from the
+            // map, and the POI and yellow pages searches as location pickers
+            MAIN_MENU = SCREEN_MAIN_MENU, SCREEN_DISP_96 = SCREEN_RESULTS_LAST, SCREEN_DISP_FAV_96 = SCREEN_FAVORITES,
+            SCREEN_MENU_SEARCH_POI_LOCATION_COMBO_BOX = SCREEN_MENU_SEARCH_POI, SCREEN_MENU_SEARCH_YP_LOCATION_COMBO_BOX = SCREEN_MENU_SEARCH_YP,
+            SCREEN_GO_FROM = 1125,
+            // Message actions of the premium-by-SMS buttons (LNScreenManager 115, 118, 117)
+            PREMIUM_BY_SMS_SCREEN_MANAGER_SUBSCRIBE = 115, PREMIUM_BY_SMS_SCREEN_MANAGER_UNSUBSCRIBE = 118, PREMIUM_BY_SMS_SCREEN_MANAGER_RETRIEVE_PASSWORD = 117
         };
 
         public SCREENS CurrentScreenId

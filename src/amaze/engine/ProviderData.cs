@@ -12,6 +12,14 @@ namespace com.renvavo.amaze.engine
 
         public const int STEP_SIZE = 10;
 
+        /// <summary>
+        /// THIS_SCREEN_SEARCH starts a new search (the STATUS_NEW status); the other two pick the
+        /// POI or yellow pages search structure.
+        /// </summary>
+        public const int THIS_SCREEN_SEARCH = (int)StatusType.STATUS_NEW;
+        public const int THIS_SCREEN_POI_SEARCH = Consts.TYPE_SEARCH_VECTOR_POI;
+        public const int THIS_SCREEN_YP_SEARCH = Consts.TYPE_SEARCH_VECTOR_YP;
+
         private StatusType status;
         private string providerId;
         private int from;

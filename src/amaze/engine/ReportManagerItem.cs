@@ -8,6 +8,14 @@ namespace com.renvavo.amaze.engine
 	/// </summary>
 	public class ReportManagerItem : DataItem
 	{
+		/// <summary>
+		/// Report fields (ReportItem indexes) counted for an ad the user routed to, and for a
+		/// played sponsorship sound.
+		/// </summary>
+		public const int ADVERTISEMENT_SHOWN_TYPE = ReportItem.ADVERTISEMENT_EXPOSURE_COUNT;
+		public const int ADVERTISEMENT_ROUTING_CALC_DONE_TYPE = ReportItem.NAVIGATE_TO;
+		public const int SPONSORSHIP_SOUNDS = ReportItem.SPONSORSHIP_AUDIO_COUNT;
+
 		private int requestId;
 		private bool isAccepted;
 

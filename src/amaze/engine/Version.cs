@@ -5,6 +5,75 @@ namespace com.renvavo.amaze.engine
 {
     public class Version
     {
+        /// <summary>
+        /// Reply types as DataManager.commNotify switches on them. Each equals the
+        /// LLPManager.Response value the parser gives that reply; a failed RSMR is type 1.
+        /// </summary>
+        public const int LLP_RESPONSE_ERROR = (int)LLPManager.Response.RESPONSE_SET_MAIN_RESPONSE;
+        public const int LLP_RESPONSE_MAP = (int)LLPManager.Response.RESPONSE_SET_MAP;
+        public const int LLP_RESPONSE_GET_FORMATED_ROUTE = (int)LLPManager.Response.RESPONSE_SET_FORMATTED_ROUTE;
+        public const int LLP_RESPONSE_AUTHENTICATION = (int)LLPManager.Response.RESPONSE_SET_AUTHENTICATION;
+        public const int LLP_RESPONSE_PROVISIONING = (int)LLPManager.Response.RESPONSE_SET_PROVISION;
+        public const int LLP_RESPONSE_POI = (int)LLPManager.Response.RESPONSE_SET_INFORMATION;
+        public const int LLP_RESPONSE_ADDRESS = (int)LLPManager.Response.RESPONSE_SET_GEO_CODE;
+        public const int LLP_RESPONSE_RESOURCE = (int)LLPManager.Response.RESPONSE_SET_RESOURCE;
+        public const int LLP_RESPONSE_LOGIN = (int)LLPManager.Response.RESPONSE_SET_SESSION;
+        public const int LLP_RESPONSE_ROUTE = (int)LLPManager.Response.RESPONSE_SET_UNFORMATTED_ROUTE;
+        public const int LLP_RESPONSE_SYNOP_INFORMATION_UNIT = (int)LLPManager.Response.RESPONSE_SET_WEATHER_SYNOP;
+        public const int LLP_RESPONSE_SYNOP_INFORMATION = (int)LLPManager.Response.RESPONSE_SET_MORE_INFORMATION;
+        public const int LLP_RESPONSE_SPONSORSHIP = (int)LLPManager.Response.RESPONSE_SET_SPONSORSHIP;
+        public const int LLP_RESPONSE_ADVERTISEMENT_POI = (int)LLPManager.Response.RESPONSE_SET_ADVERTISEMENT;
+        public const int LLP_RESPONSE_REPORT = (int)LLPManager.Response.RESPONSE_SET_REPORT;
+        public const int LLP_RESPONSE_SPEED_TRAP_READ = (int)LLPManager.Response.RESPONSE_SET_SPEED_TRAPS;
+        public const int LLP_RESPONSE_SPEED_TRAP_READ_ON_MAP_RENEW = (int)LLPManager.Response.RESPONSE_SET_SPEED_TRAPS_FOR_MAP;
+
+        /// <summary>
+        /// Request kinds (CommRequest.getType) as DataManager.handleResponse tells them apart:
+        /// 0 is an LLP command; the stream path takes the sounds tar and the ad clips, the byte
+        /// path the sponsor clips, and the two image kinds are ad images and sponsor logos.
+        /// </summary>
+        public const byte MSG_CONTROL = CommRequest.COM_REQ_TYPE_LLP;
+        public const byte MSG_MAP_JPG = CommRequest.COM_REQ_TYPE_IMAGE;
+        public const byte MSG_WEATHER = CommRequest.COM_REQ_TYPE_SPONSOR_IMAGE;
+        public const byte MSG_SOUND_TAR = CommRequest.COM_REQ_TYPE_AUDIO_TAR;
+        public const byte MSG_SOUND_MID = CommRequest.COM_REQ_TYPE_AUDIO_AD;
+        public const byte MSG_SOUND_WAV = CommRequest.COM_REQ_TYPE_VIDEO_AD;
+        public const byte MSG_VIDEO_3GP = CommRequest.COM_REQ_TYPE_AUDIO_SPONSORSHIP;
+        public const byte MSG_VIDEO_MP4 = CommRequest.COM_REQ_TYPE_VIDEO_SPONSORSHIP;
+
+        /// <summary>
+        /// Services asked about through DataManager.isFunctionalitySupported; the same numbers
+        /// as the Consts.CHECK_ values.
+        /// </summary>
+        public const int PROVIDER_TYPE_TBT = Consts.CHECK_TBT;
+        public const int PROVIDER_TYPE_WEATHER = Consts.CHECK_WEATHER;
+        public const int PROVIDER_TYPE_RTTI = Consts.CHECK_RTTI;
+        public const int PROVIDER_TYPE_SPEED_TRAPS = Consts.CHECK_SPEED_TRAPS;
+        public const int PROVIDER_TYPE_ADVERTISE = Consts.CHECK_ADS;
+        public const int PROVIDER_TYPE_SMS = Consts.CHECK_SMS;
+
+        /// <summary>
+        /// The request kind DataManager.logic acts on.
+        /// </summary>
+        public const int REQUEST_PARSE = 1;
+
+        /// <summary>
+        /// Functionality of a user whose brand has no services in the chosen area. It lies
+        /// outside what LoginItem can give (below -1, or flags % 100), so it matches no server
+        /// value.
+        /// </summary>
+        public const int NOT_SUPPORTED_AREA = 100;
+
+        /// <summary>
+        /// Search mode of a weather request made around one point of interest (SYNOP).
+        /// </summary>
+        public const int POI_BY_POIITEM = LLPConstants.TYPE_WEATHER_SYNOP_AROUND;
+
+        /// <summary>
+        /// Longest provider name, in characters, that a message shows.
+        /// </summary>
+        public const int LONGEST_YP_PROVIDER_NAME_NUM_OF_CHAR_FOR_MESSAGE = 20;
+
         public static String getProjectName()
         {
             return "amAzeGPS";

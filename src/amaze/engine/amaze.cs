@@ -15,6 +15,19 @@ namespace com.renvavo.amaze.engine
     /// </summary>
     public class ParsedResponse : Serializable
     {
+        /// <summary>
+        /// Reply types the map screen reacts to, as LLPManager.Response values: map pages,
+        /// changed pins to redraw, weather, a page of formatted directions, speed traps around
+        /// the map, and a page of pins (points of interest or addresses).
+        /// </summary>
+        public const int COMM_MAP = (int)LLPManager.Response.RESPONSE_SET_MAP;
+        public const int COMM_DRAW_REQUEST = (int)LLPManager.Response.NOTIFY_MAP_PINS_UPDATED;
+        public const int COMM_MAP_WEATHER = (int)LLPManager.Response.RESPONSE_SET_WEATHER_SYNOP;
+        public const int COMM_ROUTE = (int)LLPManager.Response.RESPONSE_SET_FORMATTED_ROUTE;
+        public const int COMM_SPD_TRAP_REQUEST = (int)LLPManager.Response.RESPONSE_SET_SPEED_TRAPS_FOR_MAP;
+        public const int COMM_POI = (int)LLPManager.Response.RESPONSE_SET_INFORMATION;
+        public const int COMM_SUB_CAT = (int)LLPManager.Response.RESPONSE_SET_GEO_CODE;
+
         private int type;
         private int id;
         private int total;

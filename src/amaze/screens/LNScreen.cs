@@ -124,6 +124,22 @@ namespace com.renvavo.amaze.screens
     }
 
     /// <summary>
+    /// Message box style of a setMessage call.
+    /// </summary>
+    public enum MSG_TYPE
+    {
+      ERROR = Consts.LNMB_STYLE_ERROR
+    }
+
+    /// <summary>
+    /// Action ids a message button hands to LNScreenManager.handleResponseFromMessage.
+    /// </summary>
+    public enum MSG_ACTION
+    {
+      EXIT_APP = LNScreenManager.MESSAGE_RESP_HANDLE_TYPE_COMM_PROB_FORM_TERM
+    }
+
+    /// <summary>
     /// Starts at -1 and is pre-incremented by each add method, so the first control added gets tab
     /// index 0.
     /// </summary>

@@ -1,7 +1,5 @@
 namespace com.renvavo.amaze.screens
 {
-    using al = com.renvavo.amaze.datadownload.advertisement;
-    using util = com.renvavo.amaze.datadownload.util;
     using com.renvavo.amaze.engine;
     using com.renvavo.amaze.dataitems;
     using com.renvavo.util;

@@ -231,7 +231,7 @@ namespace com.renvavo.amaze.screens
 			// for the loaded values.
 			if (null != dataManager.userSettings)
 			{
-				UserSettings userSettings = dataManager.userSettings;
+				com.renvavo.amaze.datatypes.UserSetttings userSettings = dataManager.userSettings;
 				string userName = userSettings.UserName;
 				screen.SetTextData(fieldIndexUN, userName, containerIndex);
 				string password = userSettings.Password;

@@ -10,6 +10,7 @@ using com.renvavo.amaze.storage;
 using com.renvavo.amaze.uiitems;
 using com.renvavo.infra.ui;
 using com.renvavo.util;
+using Version = com.renvavo.amaze.engine.Version;
 
 namespace com.renvavo.amaze.screens
 {

@@ -29,6 +29,14 @@ namespace com.renvavo.amaze.storage
        */
       public const int SAVE = 2;
       
+      /**
+       * Map layers as services for DataManager.isFunctionalitySupported: weather, speed traps,
+       * and raster maps, which come with the premium (turn-by-turn) service.
+       */
+      public const int FS_MAP_WEATHER = Consts.CHECK_WEATHER;
+      public const int FS_MAP_SPD_TRAPS = Consts.CHECK_SPEED_TRAPS;
+      public const int FS_MAP_RASTER = Consts.CHECK_TBT;
+      
       // //////////////////////////////////////////////////////////////////////////
       // PRIVATE SECTION //
       // //////////////////////////////////////////////////////////////////////////

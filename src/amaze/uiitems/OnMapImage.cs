@@ -48,6 +48,15 @@ namespace com.renvavo.amaze.uiitems
             this.anchor = anchor;
             this.isTransparent = isTransparent;
         }
+        /// <summary>
+        /// For an image given by an item (such as an LnItem) rather than an Image: an Image item is
+        /// drawn as is, any other item leaves the image to be set later with setImage. The item is
+        /// typed object so that a plain null still picks the Image constructor.
+        /// </summary>
+        public OnMapImage(Coord pinCoordinate, object item, Consts.MAP_ITEM_ALIGN anchor, bool isTransparent)
+            : this(pinCoordinate, item as Image, anchor, isTransparent)
+        {
+        }
         protected void setImage(Image image)
         {
             this.image = image;

@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using System.Drawing.Imaging;
 using com.renvavo.amaze.tbt;
 using com.renvavo.amaze.uiitems;
+using Version = com.renvavo.amaze.engine.Version;
 
 namespace com.renvavo.infra.ui
 {

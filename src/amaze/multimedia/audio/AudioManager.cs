@@ -5,11 +5,12 @@ using System.Runtime.InteropServices;
 
 using com.directshow;
 using com.renvavo.util;
-using com.renvavo.infra.tar;
+using ICSharpCode.SharpZipLib.Tar;
 using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.storage;
 using com.renvavo.amaze.multimedia.audio;
+using Version = com.renvavo.amaze.engine.Version;
 
 namespace com.renvavo.amaze.multimedia.audio
 {
@@ -26,6 +27,9 @@ namespace com.renvavo.amaze.multimedia.audio
 
    		//! current playing file
    		private int currentSoundFile;
+
+		//! silent volume level (IBasicAudio), the shape SetVolume toggles to and back from
+		public const int VOLUME_SHAPE_SILENT = -10000;
 
 		//! initial volume
 		private	int savedVolume =-5000;
@@ -561,7 +565,7 @@ namespace com.renvavo.amaze.multimedia.audio
 			object comObj = null;
 			try 
 			{
-					comType = Type.GetTypeFromCLSID( Clsid.FilterGraph );
+					comType = typeof( FilterGraph );	// managed stand-in: COM activation of Clsid.FilterGraph aborts Mono
 					if ( comType == null)
 						throw new NotSupportedException( "DirectX (8.1 or higher) not installed?" );
 
@@ -588,7 +592,7 @@ namespace com.renvavo.amaze.multimedia.audio
 			{
 				if ( comObj != null )
 				{
-					Marshal.ReleaseComObject( comObj ); 
+					if ( Marshal.IsComObject( comObj ) ) Marshal.ReleaseComObject( comObj ); 
 					comObj = null;
 				}
 			}
@@ -630,7 +634,7 @@ namespace com.renvavo.amaze.multimedia.audio
             // Clean up
             if ( this.graphBuilder != null)
             {
-               Marshal.ReleaseComObject( this.graphBuilder );
+               if ( Marshal.IsComObject( this.graphBuilder ) ) Marshal.ReleaseComObject( this.graphBuilder );
                this.graphBuilder = null;
             }
          }
