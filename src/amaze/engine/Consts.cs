@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Globalization;
 using System.Reflection;
 
@@ -784,12 +785,12 @@ namespace com.renvavo.amaze.engine
         static Consts()
         {
             string applicationFile = Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
-            APPLICATION_DIR = applicationFile.Substring(0, applicationFile.LastIndexOf('\\') + 1);
-            BRAND_IMAGES_DIR = APPLICATION_DIR + "Brand\\";
-            WEATHER_PROVIDER_IMAGE_DIR = APPLICATION_DIR + "Weather\\";
-            SOUNDS_DIR = APPLICATION_DIR + "sound_normal\\";
-            SPONSORSHIP_DIR = APPLICATION_DIR + "Sponsorship\\";
-            ADS_TEMP_DIR = APPLICATION_DIR + "AdsTemp\\";
+            APPLICATION_DIR = applicationFile.Substring(0, applicationFile.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+            BRAND_IMAGES_DIR = APPLICATION_DIR + "Brand" + Path.DirectorySeparatorChar;
+            WEATHER_PROVIDER_IMAGE_DIR = APPLICATION_DIR + "Weather" + Path.DirectorySeparatorChar;
+            SOUNDS_DIR = APPLICATION_DIR + "sound_normal" + Path.DirectorySeparatorChar;
+            SPONSORSHIP_DIR = APPLICATION_DIR + "Sponsorship" + Path.DirectorySeparatorChar;
+            ADS_TEMP_DIR = APPLICATION_DIR + "AdsTemp" + Path.DirectorySeparatorChar;
             RenvavoNumberFormat = new CultureInfo("en-US", false).NumberFormat;
             RenvavoNumberFormat.NumberDecimalSeparator = ".";
         }

@@ -566,12 +566,13 @@ namespace com.renvavo.amaze.engine
             this.Text = Version.getProjectName();
 
             this.Name = Version.getProjectName();
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Shown += new System.EventHandler(this.Form1_Load);
             this.Activated += new System.EventHandler(this.Form1_Activated);
             this.Deactivate += new System.EventHandler(this.Form1_Deactivate);
             this.Closing += new System.ComponentModel.CancelEventHandler(this.Form1_Closing);
 
             this.Dock = DockStyle.Fill;
+            this.ClientSize = new Size(240, 320);
 
             SCREEN_WIDTH = this.ClientSize.Width;
             SCREEN_HEIGHT = this.ClientSize.Height;

@@ -10,8 +10,8 @@ namespace com.renvavo.amaze.engine
 	//common to all themes	
 	public static Color NO_COLOR = Color.FromArgb(2);
         /// <summary>
-        /// Colours built from a 0xRRGGBB literal get an alpha byte of 0, because FromArgb(int)
-        /// reads the top byte as alpha. Any code that honours alpha must allow for that.
+        /// Colours are built from 0xRRGGBB literals; the static constructor makes them opaque, as the
+        /// phone drew them.
         /// </summary>
         public static Color DEFAULT_FONT_COLOR = Color.FromArgb(0xffffff);
 	public static Color DEFAULT_BORDER_COLOR = Color.FromArgb( 0x1a1d28);
@@ -211,5 +211,29 @@ namespace com.renvavo.amaze.engine
 	public static Color[] TITLE_SEPARATOR_COLOR = {Color.FromArgb(0x283144), Color.FromArgb(0x202335), Color.FromArgb(0x73778A)};
 	public static Color ARROW_SC_PROGRESS_BAR_BACKGROUND_COLOR = Color.FromArgb(0x565f89);
 
-    }
+    
+        static Theme()
+        {
+            foreach (System.Reflection.FieldInfo field in typeof(Theme).GetFields())
+            {
+                if (field.FieldType == typeof(Color))
+                {
+                    field.SetValue(null, opaque((Color)field.GetValue(null)));
+                }
+                else if (field.FieldType == typeof(Color[]))
+                {
+                    Color[] colors = (Color[])field.GetValue(null);
+                    for (int i = 0; i < colors.Length; i++)
+                    {
+                        colors[i] = opaque(colors[i]);
+                    }
+                }
+            }
+        }
+
+        private static Color opaque(Color color)
+        {
+            return (color.A == 0 && !color.IsNamedColor) ? Color.FromArgb(255, color) : color;
+        }
+}
 }

@@ -286,6 +286,9 @@ namespace com.renvavo.amaze.screens
       {
         f.println("setOwner done ex" + ex.Message);
       }
+      // The phone shows every screen full size over the main form.
+      StartPosition = FormStartPosition.Manual;
+      Bounds = f.Bounds;
 
       InitializeComponent();
 
@@ -487,7 +490,7 @@ namespace com.renvavo.amaze.screens
     {
       try
       {
-        if (progressBar.InvokeRequired)
+        if (InvokeRequired)
         {
           StartProgressBarCallback d = new StartProgressBarCallback(StartProgressBar);
           Invoke(d);
@@ -514,7 +517,7 @@ namespace com.renvavo.amaze.screens
     {
       try
       {
-        if (progressBar.InvokeRequired)
+        if (InvokeRequired)
         {
           StopProgressBarCallback d = new StopProgressBarCallback(StopProgressBar);
           Invoke(d);

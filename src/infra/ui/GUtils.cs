@@ -146,7 +146,7 @@ namespace com.renvavo.infra.ui
         {
             try
             {
-                Image image = new Bitmap(Consts.APPLICATION_DIR + Version.getProvidersLogoSize() + "\\" + relativePath);
+                Image image = new Bitmap(Consts.APPLICATION_DIR + (Version.getProvidersLogoSize() + "\\" + relativePath).Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 return image;
             }
             catch (Exception)
