@@ -91,7 +91,7 @@ namespace LlpStandIn
         public bool Matched;
     }
 
-    class LlpServer
+    partial class LlpServer
     {
         private readonly int port;
         private readonly string dataDir;
@@ -116,8 +116,24 @@ namespace LlpStandIn
                 { "RQAT", answerLogin },
                 { "RQRP", answerReports },
                 { "RQPV", answerProvisioning },
+                { "RQII", answerInfo },
             };
+            addMapHandlers();
+            addGeocodeHandlers();
+            addRouteHandlers();
+            addPlacesHandlers();
+            addWeatherHandlers();
+            addSpeedTrapHandlers();
         }
+
+        // Each part of the server (its own LlpServer.*.cs file) adds its request types to handlers
+        // and its RQII kinds to infoHandlers.
+        partial void addMapHandlers();
+        partial void addGeocodeHandlers();
+        partial void addRouteHandlers();
+        partial void addPlacesHandlers();
+        partial void addWeatherHandlers();
+        partial void addSpeedTrapHandlers();
 
         static int Main(string[] args)
         {
