@@ -13,7 +13,7 @@ fi
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 log=$(mktemp)
 set +e
-xvfb-run -a mono "$runner" "$tests" -parallel none "$@" | tee "$log"
+xvfb-run -a mono "$runner" "$tests" -parallel none -noshadow "$@" | tee "$log"
 rc=${PIPESTATUS[0]}
 set -e
 # The plain closing line: "N passed, N failed".

@@ -89,11 +89,12 @@ namespace com.renvavo.util
         }
 
         /// <summary>
-        /// Replaces every occurrence of oldValue.
+        /// Replaces every occurrence of oldValue. A null text (such as a token read past the end of
+        /// a record) stays null.
         /// </summary>
         public static string replace(string str, string oldValue, string newValue)
         {
-            return str.Replace(oldValue, newValue);
+            return str == null ? null : str.Replace(oldValue, newValue);
         }
 
         /// <summary>

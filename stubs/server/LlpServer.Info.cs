@@ -40,7 +40,7 @@ namespace LlpStandIn
         {
             int n = t.Length;
             string provider = t[3];
-            string[] brand = resource(38, "").Split('\n')[0].Split('^');
+            string[] brand = resource(38, "BrandID_DATA").Split('\n')[0].Split('^');
             if (t[9] == "-1")
             {
                 return "category";

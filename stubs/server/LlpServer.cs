@@ -151,7 +151,7 @@ namespace LlpStandIn
         /// <summary>
         /// The project's data folder, recorded in the assembly at build time.
         /// </summary>
-        private static string defaultDataDir()
+        internal static string defaultDataDir()
         {
             foreach (AssemblyMetadataAttribute a in typeof(LlpServer).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>())
             {
@@ -163,7 +163,7 @@ namespace LlpStandIn
             return "data";
         }
 
-        private void run()
+        internal void run()
         {
             loadAccounts();
             HttpListener listener = new HttpListener();
@@ -230,12 +230,13 @@ namespace LlpStandIn
             Console.WriteLine("POST " + rq.Text.Substring(0, Math.Min(rq.Text.Length, 100)).Replace("\n", " ")
                 + " [user '" + rq.User + "' flags " + ex.Account.Flags + "]");
             ctx.Response.Headers.Add("Cookie", "LNSessionID=" + session);
-            reply(ctx, 200, Encoding.UTF8.GetBytes(answer));
+            reply(ctx, 200, answerBytes(answer));
         }
 
         /// <summary>
-        /// GET &lt;base&gt;/sounds/&lt;deviceId&gt;/&lt;lang&gt;/sounds.tar gives the sound pack; /images/&lt;file&gt;
-        /// gives a file of data/images.
+        /// GET &lt;base&gt;/sounds/&lt;deviceId&gt;/&lt;lang&gt;/sounds.tar gives the sound pack of that voice
+        /// language (data/sounds/&lt;lang&gt;/ when there is such a folder, else data/sounds/);
+        /// /images/&lt;file&gt; gives a file of data/images.
         /// </summary>
         private void serveGet(HttpListenerContext ctx)
         {
@@ -243,7 +244,9 @@ namespace LlpStandIn
             byte[] data = null;
             if (path.StartsWith("/sounds/") && path.EndsWith("/sounds.tar"))
             {
-                data = soundTar;
+                string[] parts = path.Split('/');
+                string langDir = Path.Combine(dataDir, "sounds", parts[parts.Length - 2]);
+                data = !parts[parts.Length - 2].StartsWith(".") && Directory.Exists(langDir) ? buildTar(langDir) : soundTar;
             }
             else if (path.StartsWith("/images/") && !path.Contains(".."))
             {
@@ -326,7 +329,9 @@ namespace LlpStandIn
 
         /// <summary>
         /// RQRS#n#(id#key#)*n -> RSRS#n#, then per resource [filler#]id#1#data#. Every id is
-        /// answered from the data files (missing.txt when there is no file for it).
+        /// answered from the data files (missing.txt when there is no file for it). The language of
+        /// the request (RQMR field 3) is added to the key as _&lt;lang&gt;, so a file named for it
+        /// (e.g. 11.DICTIONARY_de.txt) answers that language.
         /// </summary>
         private string answerResources(Exchange ex)
         {
@@ -341,7 +346,7 @@ namespace LlpStandIn
                 {
                     sb.Append("0#");
                 }
-                sb.Append(id).Append("#1#").Append(enc(resource(id, key))).Append("#");
+                sb.Append(id).Append("#1#").Append(enc(resource(id, key + "_" + ex.Request.Field(3)))).Append("#");
             }
             return sb.ToString();
         }
@@ -432,6 +437,33 @@ namespace LlpStandIn
         private static string enc(string value)
         {
             return (value ?? "").Replace("#", "&dz;");
+        }
+
+        private const char BINARY_START = '\uE000';
+        private const char BINARY_END = '\uE001';
+
+        /// <summary>
+        /// Raw bytes (an image) inside a reply section: kept as base64 between two private-use marks
+        /// until answerBytes writes the reply.
+        /// </summary>
+        private static string binary(byte[] data)
+        {
+            return BINARY_START + Convert.ToBase64String(data) + BINARY_END;
+        }
+
+        /// <summary>
+        /// The reply as sent: UTF-8 text, with each binary() block written as its raw bytes.
+        /// </summary>
+        private static byte[] answerBytes(string answer)
+        {
+            MemoryStream bytes = new MemoryStream();
+            string[] parts = answer.Split(BINARY_START, BINARY_END);
+            for (int i = 0; i < parts.Length; i++)
+            {
+                byte[] b = (i % 2 == 0) ? Encoding.UTF8.GetBytes(parts[i]) : Convert.FromBase64String(parts[i]);
+                bytes.Write(b, 0, b.Length);
+            }
+            return bytes.ToArray();
         }
 
         /// <summary>

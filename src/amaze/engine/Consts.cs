@@ -190,7 +190,11 @@ namespace com.renvavo.amaze.engine
         public const int UNSUBSCRIBE_BUTTON = UNSUBSCRIBE;
         //////////////////////////////////////////////////
         public const int POI_MODE_NO_POI = LLPConstants.TYPE_GEO;
-        public const int POI_MODE_BY_WHITE_PAGES = LLPConstants.TYPE_WHITE_PAGES;
+        /// <summary>
+        /// Search mode of the speed-trap requests (DataManager.addNewSpeedTrapsRequest): around
+        /// their coordinate within their radius, the mode that sends both.
+        /// </summary>
+        public const int POI_MODE_BY_WHITE_PAGES = LLPConstants.TYPE_POI_AROUND_ADDRESS;
         public const int WP_SCREEN_ID = TYPE_SEARCH_VECTOR_WP;
         //////////////////////////////////////////////////
         public const int ROUTE_TYPE_REGULAR = ROUTE_TYPE_FASTEST;

@@ -4676,7 +4676,7 @@ namespace com.renvavo.amaze.engine
             double lon = double.Parse(messageArr[2], Consts.RenvavoNumberFormat);
             double lat = double.Parse(messageArr[3], Consts.RenvavoNumberFormat);
             long[] values = new long[5];
-            LocationConverter.LL_To_UTM(lat, lon, values, 0);
+            LocationConverter.LL_To_UTM(lon, lat, values, 0);
             Coord crd = new Coord();
             crd.East = (int)values[0];
             crd.North = (int)values[1];

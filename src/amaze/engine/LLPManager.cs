@@ -385,6 +385,10 @@ namespace com.renvavo.amaze.engine
                             case 26:
                                 prArray[0] = parseRSIICategory(llpTok);
                                 break;
+                            case CommRequest.REPORT_SPEED_TRAP_CODE:
+                                // A camera report's answer holds no search results to show.
+                                prArray = null;
+                                break;
                             default:
                                 // search poi response
                                 prArray[0] = parseRSII(llpTok, codeOfComRequest);

@@ -22,6 +22,8 @@ namespace com.renvavo.amaze.engine
         private object mainFsmlock = new object();
 
         public AutoResetEvent autoResetEvent = new AutoResetEvent(true);
+        private SynchronizationContext uiContext;
+        private bool exiting;
 
         private int favoriteMaxSize = FAVORITE_MAX_SIZE;
 
@@ -370,6 +372,7 @@ namespace com.renvavo.amaze.engine
 
         private void Form1_Load()
         {
+            uiContext = SynchronizationContext.Current;
             this.startApp();
 
             OpenLoadingThread();
@@ -677,6 +680,18 @@ namespace com.renvavo.amaze.engine
 
         public void destroyApp()
         {
+            // The message loop can only be ended from its own thread.
+            if (SynchronizationContext.Current != uiContext)
+            {
+                uiContext.Post(delegate { destroyApp(); }, null);
+                return;
+            }
+            // Application.Exit raises Closing here, which closes the GPS and comes back: exit once.
+            if (exiting)
+            {
+                return;
+            }
+            exiting = true;
             m_dataManager.closingSequenceAfterCommClose();
             System.Windows.Forms.Application.Exit();
         }
@@ -2011,7 +2026,7 @@ namespace com.renvavo.amaze.engine
                         while (index < LNScreen.messageQueue.Count)
                         {
                             MessageItem msg = (MessageItem)LNScreen.messageQueue[index];
-                            if (msg.isFloating() && m_dataManager.msgToDeleteFromQueue.Contains(msg.Id))
+                            if (m_dataManager.msgToDeleteFromQueue.Contains(msg.Id))
                             {
                                 LNScreen.messageQueue.RemoveAt(index);
                                 m_dataManager.msgToDeleteFromQueue.Remove(msg.Id);

@@ -330,6 +330,8 @@ namespace com.renvavo.amaze.engine
         private void setScaleValue(int newScale)
         {
             scale = newScale;
+            // The scale bar takes the index of the new scale from the data manager again.
+            dataManager.SelectedScaleIndex = Consts.NON_EXISTING;
             currentGridId = isHighScale() ? GEO_GRID_ID : DEFAULT_GRID_ID;
             meterPerPixel = (float)(scale * SCALE_TO_MPP_VECTOR / 10000.0);
             if (isHighScale())
@@ -982,6 +984,7 @@ namespace com.renvavo.amaze.engine
             lock (pagesLock)
             {
                 string key = currentLayoutKey();
+                Console.Error.WriteLine("DBG view " + key + " c=" + mapCenter.East + "," + mapCenter.North + " send=" + sendRequests);
                 if (!key.Equals(layoutKey))
                 {
                     layoutKey = key;
@@ -1001,11 +1004,12 @@ namespace com.renvavo.amaze.engine
         /// </summary>
         private string currentLayoutKey()
         {
-            int i, j;
+            int i, j, i0, i1, j0, j1;
             Coord center = viewCenterInMapUnits();
             int extent = pageExtent();
             tileOf(center, extent, out i, out j);
-            return i + "/" + j + "/" + center.GetZoneEarthHalf() + "/" + currentGridId + "/" + scale + "/" + mapType + "/"
+            tileRange(center, extent, out i0, out i1, out j0, out j1);
+            return i + "/" + j + "/" + i0 + ":" + i1 + "/" + j0 + ":" + j1 + "/" + center.GetZoneEarthHalf() + "/" + currentGridId + "/" + scale + "/" + mapType + "/"
                 + extent + "/" + routeKey() + "/" + mirrorWidth() + "x" + mirrorHeight();
         }
 
@@ -1015,6 +1019,19 @@ namespace com.renvavo.amaze.engine
         private int pageExtent()
         {
             return Math.Max(1, (int)Math.Round(PAGE_SIZE * (double)meterPerPixel));
+        }
+
+        /// <summary>
+        /// Columns i0..i1 and rows j0..j1 of the pages that cover the mirror map around center.
+        /// </summary>
+        private void tileRange(Coord unitsCenter, int extent, out int i0, out int i1, out int j0, out int j1)
+        {
+            double halfW = mirrorWidth() / 2.0 * meterPerPixel;
+            double halfH = mirrorHeight() / 2.0 * meterPerPixel;
+            i0 = (int)Math.Floor((unitsCenter.East - halfW) / extent);
+            i1 = (int)Math.Floor((unitsCenter.East + halfW) / extent);
+            j0 = (int)Math.Floor((unitsCenter.North - halfH) / extent);
+            j1 = (int)Math.Floor((unitsCenter.North + halfH) / extent);
         }
 
         private static void tileOf(Coord mapUnits, int extent, out int i, out int j)
@@ -1066,13 +1083,9 @@ namespace com.renvavo.amaze.engine
             int extent = pageExtent();
             int route = routeKey();
             int ci, cj;
+            int i0, i1, j0, j1;
             tileOf(unitsCenter, extent, out ci, out cj);
-            double halfW = mirrorWidth() / 2.0 * meterPerPixel;
-            double halfH = mirrorHeight() / 2.0 * meterPerPixel;
-            int i0 = (int)Math.Floor((unitsCenter.East - halfW) / extent);
-            int i1 = (int)Math.Floor((unitsCenter.East + halfW) / extent);
-            int j0 = (int)Math.Floor((unitsCenter.North - halfH) / extent);
-            int j1 = (int)Math.Floor((unitsCenter.North + halfH) / extent);
+            tileRange(unitsCenter, extent, out i0, out i1, out j0, out j1);
 
             for (int i = i0; i <= i1; i++)
             {
@@ -1180,6 +1193,7 @@ namespace com.renvavo.amaze.engine
             {
                 return;
             }
+            Console.Error.WriteLine("DBG request pages");
             dataManager.removeRequestsFromQueue("RQMA", mapPagesList);
             dataManager.addMapPagesRequests(mapPagesList, MAX_PAGES_IN_REQUEST);
         }

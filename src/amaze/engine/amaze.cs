@@ -5,6 +5,8 @@ using com.renvavo.amaze.engine;
 using com.renvavo.amaze.storage;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
+using Microsoft.WindowsMobile.Browser;
+using Microsoft.WindowsMobile.Telephony;
 
 namespace com.renvavo.amaze.engine
 {
@@ -176,8 +178,9 @@ namespace com.renvavo.amaze.engine
                     {
                         pmci.dwFlags = (IntPtr)PMCF_DEFAULT;
                     }
-                    // The returned code is ignored, so a failed dial raises no error here.
-                    PhoneMakeCall(ref pmci);
+                    // phone.dll is not on this host: the dialer stand-in takes the number the
+                    // structure points to. A failed dial raises no error here.
+                    new Phone().Talk(Marshal.PtrToStringUni(pmci.pszDestAddress), PromptBeforeCall);
                 }
             }
         }
@@ -212,7 +215,7 @@ namespace com.renvavo.amaze.engine
                 if ((!String.IsNullOrEmpty(url)) && (!"No resource".Equals(url)))
                 {
                     // Open the URL in PocketIE
-                    Process.Start("IExplore.exe", url);
+                    PocketIE.Navigate(url);
                 }
             }
             catch (Exception)

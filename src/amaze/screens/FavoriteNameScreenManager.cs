@@ -145,7 +145,9 @@ namespace com.renvavo.amaze.screens
 		/// </summary>
         public void menuItemCancel_Click(object sender, System.EventArgs e)
 		{
-            // Nothing is stored. Typed text is discarded.
+            // Nothing is stored. Typed text is discarded, and so is a favourite chosen for renaming,
+            // so the next add is not taken for that rename.
+            this.dataManager.saveScreenData(MainFSM.SCREENS.SCREEN_FAVORITE_NAME, null);
             AddToFavoritesFinish(false);
 		}
 

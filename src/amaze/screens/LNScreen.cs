@@ -389,6 +389,10 @@ namespace com.renvavo.amaze.screens
         else
         {
           Visible = true;
+          // Shown again over the other screens, as a phone shows a form.
+          BringToFront();
+          // A phone activates the form it shows; Mono without a window manager does not.
+          OnActivated(EventArgs.Empty);
         }
       }
       catch (Exception)
@@ -2462,6 +2466,9 @@ namespace com.renvavo.amaze.screens
     private void initStaticProperties()
     {
       isStaticPropertiesChecked = true;
+      // One text line of the screens' font (set in InitializeComponent); the control heights
+      // below are built on it.
+      MainFSM.fontHeight = new Font(FontFamily.GenericSansSerif, 12F, FontStyle.Regular).Height;
       isDropDownSupported = true;
       LNComboBox testCombo = new LNComboBox();
       try

@@ -2097,6 +2097,10 @@ namespace com.renvavo.amaze.screens
                     ScreenManagerHelper.sendRadarCameraReport("C", "Forward");
                     ShortcutMenuItem.getInstance().updateShortcutMenuStatus(false, true);
                     break;
+                case Consts.RADAR_PATH:
+                    ShortcutMenuItem.getInstance().updateShortcutMenuStatus(false, true);
+                    screen.switchToNextScreen(MainFSM.SCREENS.SCREEN_RADAR);
+                    break;
             }
 
         }

@@ -336,7 +336,7 @@ namespace com.renvavo.amaze.screens
 			string msisdn = escapeUrlValue(dataManager.userSettings.getMsisdn());
 
 			link = link + "?user=" + userName + "&pass=" + password + "&msisdn=" + msisdn;
-			System.Diagnostics.Process.Start("IExplore.exe", link);
+			PlatformRequest.browseToURL(link);
 			dataManager.setSubscribeByWap(true);
 		}
 

@@ -192,9 +192,9 @@ namespace com.renvavo.amaze.screens
 
         /// <summary>
         /// Takes the route destination and source from their combos. Returns NAV_CONDITIONS_OK, or
-        /// NAV_CONDITIONS_POINTS_MISSING (with a message) when either has no location, or
-        /// NAV_CONDITIONS_GPS_NOT_READY when the source is the GPS position without a fix (see
-        /// checkFieldSource). A demo starts from the last known position.
+        /// NAV_CONDITIONS_POINTS_MISSING (with a message) when either has no location or both are
+        /// the same place, or NAV_CONDITIONS_GPS_NOT_READY when the source is the GPS position
+        /// without a fix (see checkFieldSource). A demo starts from the last known position.
         /// </summary>
         public static int checkIfFieldsAreValidForNav(LNScreen screen, int sourceFieldIndex, int destinationFieldIndex, bool isSearch, bool isNavigation, bool isDemo, int containerIndex)
         {
@@ -202,10 +202,9 @@ namespace com.renvavo.amaze.screens
             AmazeDataObject source = screen.getItemContent(sourceFieldIndex, containerIndex);
             AmazeDataObject destination = screen.getItemContent(destinationFieldIndex, containerIndex);
             bool isSourceGps = source != null && AmazeDictionary.get("GPSPos").Equals(source.getString());
-            if (!isLocation(destination) || (!isSourceGps && !isLocation(source)))
+            if (!isLocation(destination) || (!isSourceGps && (!isLocation(source) || isSamePlace((GeoItem)source.getObject(), (GeoItem)destination.getObject()))))
             {
-                screen.setMessage(AmazeDictionary.get("DestAndSourceShouldBeOk"), 0, 2, MainFSM.getInstance().CurrentScreenId, true);
-                return NAV_CONDITIONS_POINTS_MISSING;
+                return pointsMissing(screen);
             }
             dataManager.destGeoItem = (GeoItem)destination.getObject();
             if (!isSourceGps)
@@ -217,8 +216,22 @@ namespace com.renvavo.amaze.screens
             {
                 return NAV_CONDITIONS_GPS_NOT_READY;
             }
-            dataManager.setRouteSourceGeoItemByLastGpsCoord();
+            if (dataManager.setRouteSourceGeoItemByLastGpsCoord() && isSamePlace(dataManager.sourceGeoItem, dataManager.destGeoItem))
+            {
+                return pointsMissing(screen);
+            }
             return NAV_CONDITIONS_OK;
+        }
+
+        private static int pointsMissing(LNScreen screen)
+        {
+            screen.setMessage(AmazeDictionary.get("DestAndSourceShouldBeOk"), 0, 2, MainFSM.getInstance().CurrentScreenId, true);
+            return NAV_CONDITIONS_POINTS_MISSING;
+        }
+
+        private static bool isSamePlace(GeoItem source, GeoItem destination)
+        {
+            return source.getCoordinate().compare(destination.getCoordinate());
         }
 
         private static bool isLocation(AmazeDataObject comboItem)

@@ -434,6 +434,7 @@ namespace com.renvavo.amaze.uiitems
             bool consumed = false;
             DataManager dataManager = MainFSM.getInstance().m_dataManager;
             int keyCode = e.KeyValue;
+            Console.Error.WriteLine("DBG key " + keyCode + " rot=" + dataManager.getMap().getRotateEnable());
             switch (keyCode)
             {
                 case (int)Keys.Left: //left
@@ -461,6 +462,23 @@ namespace com.renvavo.amaze.uiitems
         protected override void OnKeyDown(KeyEventArgs e)
         {
             handleKeyPressed(e);
+        }
+
+        /// <summary>
+        /// The arrow keys reach OnKeyDown to pan the map, as on the phone, instead of moving the
+        /// focus to another control.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            switch (keyData)
+            {
+                case Keys.Left:
+                case Keys.Up:
+                case Keys.Right:
+                case Keys.Down:
+                    return true;
+            }
+            return base.IsInputKey(keyData);
         }
 
         private void storePressCoordinate(int x, int y)

@@ -109,6 +109,8 @@ namespace com.renvavo.amaze.uiitems
         public const string BOTTOM_INNER_BAR_CENTER_REPORT_MOBILE = "reportSpeedTrap_mobile.png";
         public const string BOTTOM_INNER_BAR_CENTER_REPORT_MOBILE_REVERSE = "reportSpeedTrap-reverse_mobile.png";
         public const string BOTTOM_INNER_BAR_CENTER_REPORT_CLEAN = "reportSpeedTrap_clear.png";
+        // Opens the radar screen (PREF + name is Consts.RADAR_PATH).
+        public const string BOTTOM_INNER_BAR_RADAR = "Radar.png";
 
         // Suffixes of the icon data keys and of the reported names.
         public const string BOTTOM_INNER_BAR_ICON_CLICK_SUFFIX = "_CLICK";
@@ -607,6 +609,7 @@ namespace com.renvavo.amaze.uiitems
                     bottom.Add(BOTTOM_INNER_BAR_CENTER_REPORT_FIXED_REVERSE);
                     bottom.Add(BOTTOM_INNER_BAR_CENTER_REPORT_MOBILE_REVERSE);
                     bottom.Add(BOTTOM_INNER_BAR_CENTER_REPORT_CLEAN);
+                    bottom.Add(BOTTOM_INNER_BAR_RADAR);
                     break;
             }
             int y = Height - cell;
@@ -1077,6 +1080,7 @@ namespace com.renvavo.amaze.uiitems
                 case BOTTOM_INNER_BAR_ICON_PREF + BOTTOM_INNER_BAR_CENTER_REPORT_FIXED_REVERSE: return AmazeDictionary.ShortcutControlCameraBFixed;
                 case BOTTOM_INNER_BAR_ICON_PREF + BOTTOM_INNER_BAR_CENTER_REPORT_MOBILE_REVERSE: return AmazeDictionary.ShortcutControlCameraBMobile;
                 case BOTTOM_INNER_BAR_ICON_PREF + BOTTOM_INNER_BAR_CENTER_REPORT_CLEAN: return AmazeDictionary.ShortcutControlDeleteCamera;
+                case BOTTOM_INNER_BAR_ICON_PREF + BOTTOM_INNER_BAR_RADAR: return AmazeDictionary.ShortcutControlRadar;
             }
             return null;
         }

@@ -158,9 +158,11 @@ namespace com.renvavo.amaze.uiitems
 		/// </summary>
 		public void updateWeatherIcons()
 		{
-			if (InvokeRequired)
+			// The form's thread is asked: this control's handle may not exist yet, and it must be
+			// made on the form's thread.
+			if (parent.screen.InvokeRequired)
 			{
-				this.Invoke(new PaintWeatherItemCallback(updateWeatherIcons), new object[] { });
+				parent.screen.Invoke(new PaintWeatherItemCallback(updateWeatherIcons), new object[] { });
 			}
 			else
 			{
@@ -473,10 +475,10 @@ namespace com.renvavo.amaze.uiitems
 		public bool SetVisible(bool bVisible)
 		{
 			try {
-				if (InvokeRequired)
+				if (parent.screen.InvokeRequired)
 				{
 					SetVisibleCallback callback = new SetVisibleCallback(this.SetVisible);
-					this.Invoke(callback, new object[]{bVisible});
+					parent.screen.Invoke(callback, new object[]{bVisible});
 				}
 				else
 				{

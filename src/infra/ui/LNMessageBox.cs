@@ -366,8 +366,10 @@ namespace com.renvavo.infra.ui
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
-            Point origin = MainFSM.getInstance().CurrentScreenManager.screen.PointToScreen(Point.Empty);
-            this.Location = new Point(origin.X + this.Location.X, origin.Y + this.Location.Y);
+            LNScreen screen = MainFSM.getInstance().CurrentScreenManager.screen;
+            Point origin = screen.PointToScreen(Point.Empty);
+            // The screen's own menu bar takes from its client height, so the box is kept above it.
+            this.Location = new Point(origin.X + this.Location.X, origin.Y + Math.Min(this.Location.Y, screen.ClientSize.Height - this.Height));
             base.OnLoad(e);
         }
 
