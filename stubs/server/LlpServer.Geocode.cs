@@ -136,7 +136,7 @@ namespace LlpStandIn
         }
 
         /// <summary>
-        /// RQII more-info: ...#12##&lt;placeId&gt;#2# (the place id is the last token but one) ->
+        /// RQII more-info: ...#12##&lt;placeId&gt;#2# (the place id is the third token from the end) ->
         /// RSII#1#reqId#mini#1#0#0#1#1#0#0#0#0# and the place as one item: its name from places.txt,
         /// its details from moreinfo.txt as properties. A place without details gives the error
         /// "nomoreinfo" of geocode.txt.
@@ -144,7 +144,7 @@ namespace LlpStandIn
         private string answerMoreInfo(Exchange ex)
         {
             string[] t = ex.Request.Body;
-            string id = t[t.Length - 2];
+            string id = t[t.Length - 3];
             string head = "RSII#1#" + t[2] + "#" + t[7] + "#";
             string[] details = File.ReadAllLines(Path.Combine(dataDir, "moreinfo.txt"), Encoding.UTF8)
                 .Where(l => !l.StartsWith("#")).Select(l => l.Split('^')).FirstOrDefault(f => f[0] == id);

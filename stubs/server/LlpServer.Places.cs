@@ -183,6 +183,10 @@ namespace LlpStandIn
                     .OrderBy(p => p[9], StringComparer.OrdinalIgnoreCase);
             }
             List<string[]> places = found.Where(p => inCategory(p, q) && holdsText(p, q.Text)).ToList();
+            // Places with details in moreinfo.txt (LlpServer.Geocode.cs) offer "more info".
+            string moreInfo = Path.Combine(dataDir, "moreinfo.txt");
+            HashSet<string> detailed = new HashSet<string>(File.Exists(moreInfo)
+                ? File.ReadAllLines(moreInfo, Encoding.UTF8).Where(l => !l.StartsWith("#")).Select(l => l.Split('^')[0]) : new string[0]);
             int last = Math.Min(q.To, places.Count - 1);
             StringBuilder sb = new StringBuilder();
             for (int i = q.From; i <= last; i++)
@@ -197,8 +201,12 @@ namespace LlpStandIn
                 {
                     props.Add("URL#" + enc(p[15]));
                 }
+                if (detailed.Contains(p[1]))
+                {
+                    props.Add("ExtraDataAvailable#1");
+                }
                 sb.Append(enc(p[9])).Append("#0#").Append(p[1]).Append("#0#").Append(q.coordinate(long.Parse(p[7]), long.Parse(p[8])));
-                sb.Append("1#Germany#").Append(p[2]).Append("##").Append(enc(p[3])).Append("##").Append(enc(p[4])).Append("###")
+                sb.Append("1#").Append(enc(countryOf(p[2]))).Append("#").Append(p[2]).Append("##").Append(enc(p[3])).Append("##").Append(enc(p[4])).Append("###")
                     .Append(enc(p[5])).Append("#").Append(p[6]).Append("#0#");
                 sb.Append(props.Count).Append("#");
                 foreach (string prop in props)
@@ -208,6 +216,15 @@ namespace LlpStandIn
                 sb.Append(enc(p[11])).Append("#").Append(enc(p[12])).Append("#").Append(enc(p[13])).Append("#").Append(p[10]).Append("#");
             }
             return infoHeader(q, places.Count, Math.Max(0, last - q.From + 1), null) + sb;
+        }
+
+        /// <summary>
+        /// The country of a state key, from the countries of resource 3 (country^state^stateKey^...).
+        /// </summary>
+        private string countryOf(string stateKey)
+        {
+            return resource(3, "COUNTRIES").Split('\n').Select(l => l.Split('^')).Where(c => c.Length > 2 && c[2] == stateKey)
+                .Select(c => c[0]).FirstOrDefault() ?? "";
         }
 
         private static bool same(string a, string b)
@@ -343,7 +360,7 @@ namespace LlpStandIn
         /// <summary>
         /// Code 33: the nearest sponsor of data/sponsors.txt whose reach covers the asked coordinate:
         /// x#x#sponsorId#x#C8#x# and its properties (name, message, phone, URL, logos, video, sound)
-        /// then x#x#x#x#. With none in reach, an RSII error.
+        /// then x#x#x#x#. With none in reach, an RSII error (no description).
         /// </summary>
         private string answerSponsorship(Exchange ex)
         {
@@ -354,7 +371,7 @@ namespace LlpStandIn
                 .OrderBy(r => q.distanceTo(long.Parse(r[1]), long.Parse(r[2]))).FirstOrDefault();
             if (s == null)
             {
-                return "RSII#0#" + q.RequestId + "#" + q.MiniSession + "#0#" + enc("No sponsor here") + "#0#0#";
+                return "RSII#0#" + q.RequestId + "#" + q.MiniSession + "#0##0#0#";
             }
             string[] keys = { "Sponsor_Name", "Sponsor_Message", "Sponsor_Phone_Number", "Sponsor_Clickthrough_URL",
                 "Sponsor_Image_URL", "Sponsor_Landscape_Image_URL", "Sponsor_Video_URL", "Sponsor_Sound_URL" };

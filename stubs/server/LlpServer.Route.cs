@@ -69,14 +69,16 @@ namespace LlpStandIn
         }
 
         /// <summary>
-        /// RQRO#1#reqId#prov##grid#datum#routeSession#0##routeType#2#vehicle#measure#3#tollFree#ferries#
-        /// restricted#mode#lang#-1#1#azimuth#1#C8(source)1#-1#1#C8(destination), then the tiles block,
-        /// the formatted block and the unformatted block (each 0#, or 1#kind#1##from#to#3#).
+        /// RQRO#1#reqId#prov##grid#datum#routeSession#0##routeType#2#vehicle#measure#3#tollFree#
+        /// ferries#restricted#mode#lang#-1#1#azimuth#1#C8(source)1#-1#1#C8(destination), then the
+        /// tiles block, the formatted block and the unformatted block (each 0#, or
+        /// 1#kind#1##from#to#3#).
         /// Route types 0 shortest, 1 and 2 fastest (3 more for a demo drive); vehicle 1
-        /// (pedestrian) walks. The answer is RSRO with one route: time, distance, its coordinates and
-        /// the formatted (mode 1) or driving (mode 0) directions from..to; a later page of formatted
-        /// directions is sent as the second routing block (mode 2). No route gives category 0 with
-        /// the error noroute of directions.txt.
+        /// (pedestrian) walks; a driver's azimuth (not -1) starts the route on the way ahead. The
+        /// answer is RSRO with one route: time, distance, its coordinates and the formatted (mode
+        /// 1) or driving (mode 0) directions from..to; a later page of formatted directions is sent
+        /// as the second routing block (mode 2). No route gives category 0 with the error noroute
+        /// of directions.txt.
         /// </summary>
         private string answerRoute(Exchange ex)
         {
@@ -97,16 +99,29 @@ namespace LlpStandIn
 
             Dictionary<string, string> texts = readDirectionTexts(t[19]);
             string head = "RSRO#1#" + t[2] + "#" + t[7] + "#";
-            StreetNetwork net = readStreets();
             Func<Stretch, bool> usable = s => !(s.Flags.Contains("foot") && !walking) && !(s.Flags.Contains("car") && walking)
                 && !(s.Flags.Contains("toll") && avoidTolls) && !(s.Flags.Contains("ferry") && !useFerries);
+            StreetNetwork net = readStreets();
+            // Values of streets.txt; the network is read again for each try below.
             double maxSnap = double.Parse(net.Values["max_snap"], CultureInfo.InvariantCulture);
-            int source = snap(net, usable, double.Parse(t[28]), double.Parse(t[29]), maxSnap);
-            int destination = snap(net, usable, double.Parse(t[39]), double.Parse(t[40]), maxSnap);
             double walkingSpeed = double.Parse(net.Values["walking_speed"], CultureInfo.InvariantCulture);
             Func<Stretch, double> seconds = s => s.Length / ((walking ? walkingSpeed : s.Speed) / 3.6);
-            List<Stretch> path = source < 0 || destination < 0 ? null
-                : shortestPath(net, usable, source, destination, routeType == 0 || walking ? (s => s.Length) : seconds);
+            int source = -1;
+            List<Stretch> path = null;
+            // With the driver's heading first (going on the way ahead), then, when that finds no
+            // way, leaving in either direction.
+            foreach (int heading in new[] { int.Parse(t[22]), -1 }.Distinct())
+            {
+                net = readStreets();
+                source = snap(net, usable, double.Parse(t[28]), double.Parse(t[29]), maxSnap, heading);
+                int destination = snap(net, usable, double.Parse(t[39]), double.Parse(t[40]), maxSnap, -1);
+                path = source < 0 || destination < 0 ? null
+                    : shortestPath(net, usable, source, destination, routeType == 0 || walking ? (s => s.Length) : seconds);
+                if (path != null)
+                {
+                    break;
+                }
+            }
             if (path == null)
             {
                 return head + "0#" + enc(texts["noroute.description"]) + "#" + texts["noroute.major"] + "#" + texts["noroute.minor"] + "#";
@@ -248,10 +263,11 @@ namespace LlpStandIn
 
         /// <summary>
         /// Puts a place on the nearest usable stretch: a new point at the foot of the perpendicular
-        /// splits it in two (a foot on an end of the stretch is that end). -1 when no usable
-        /// stretch is within maxSnap metres.
+        /// splits it in two (a foot on an end of the stretch is that end). With a heading (degrees,
+        /// -1 for none), as a driver sends it, only the part ahead of the driver is kept: the point
+        /// leads on towards that end alone. -1 when no usable stretch is within maxSnap metres.
         /// </summary>
-        private static int snap(StreetNetwork net, Func<Stretch, bool> usable, double east, double north, double maxSnap)
+        private static int snap(StreetNetwork net, Func<Stretch, bool> usable, double east, double north, double maxSnap, int heading)
         {
             Stretch best = null;
             double[] bestFoot = null;
@@ -285,8 +301,14 @@ namespace LlpStandIn
             }
             int point = net.addPoint(bestFoot[0], bestFoot[1]);
             net.Stretches.Remove(best);
-            net.addStretch(best.A, point, best.Street, best.Speed, best.Flags);
-            net.addStretch(point, best.B, best.Street, best.Speed, best.Flags);
+            foreach (int end in new[] { best.A, best.B })
+            {
+                double turn = Math.Abs(StreetNetwork.bearing(bestFoot, net.Points[end]) - heading) % 360;
+                if (heading < 0 || Math.Min(turn, 360 - turn) < 90)
+                {
+                    net.addStretch(point, end, best.Street, best.Speed, best.Flags);
+                }
+            }
             return point;
         }
 

@@ -272,7 +272,11 @@ namespace Amaze.Tests
         {
             while (waitFor(() => message() != null, 2))
             {
-                pressMessageKey();
+                var box = Main.msgBoxCurrent;
+                if (box.Menu != null && box.Menu.MenuItems.Cast<MenuItem>().Any(m => m.Text != ""))
+                {
+                    pressMessageKey();
+                }
                 waitFor(() => message() == null, 5);
             }
         }

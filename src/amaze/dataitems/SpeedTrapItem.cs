@@ -68,7 +68,7 @@ namespace com.renvavo.amaze.dataitems
 		{
 			try	{
 				SpeedTrapItem other = (SpeedTrapItem)o;
-				if (!coord.Equals(other.coord) || azimuth != other.azimuth)
+				if (!coord.compare(other.coord) || azimuth != other.azimuth)
 					return false;
 			} catch (Exception )
 			{

@@ -10,6 +10,10 @@ namespace com.renvavo.amaze.engine
         GPSORSEARCHTEMP_EVENT_TYPE = 2,
         NAVIGATETO_EVENT_TYPE = 6,
         /// <summary>
+        /// handleAdAction sets the chosen point as the route source.
+        /// </summary>
+        SELECT_SOURCE_FOR_ROUTE_EVENT_TYPE = 7,
+        /// <summary>
         /// handleAdAction sets the chosen point as the route destination.
         /// </summary>
         SELECT_FOR_ROUTE_EVENT_TYPE = 8,

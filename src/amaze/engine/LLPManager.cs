@@ -1272,7 +1272,9 @@ namespace com.renvavo.amaze.engine
 					}
                     //Bug 349: when user doesn't enter street but only city name,
                     // the streetid has empty value and the Geocode doen't
-                    if (itemsArray[i] != null)
+                    // (More information can follow other requests than a search: then there is
+                    // no search query to take them from.)
+                    if (itemsArray[i] != null && resultGeoItem != null)
                     {
                         if (StringUtils.isEmpty(itemsArray[i].getField(1)))
                         {

@@ -984,7 +984,6 @@ namespace com.renvavo.amaze.engine
             lock (pagesLock)
             {
                 string key = currentLayoutKey();
-                Console.Error.WriteLine("DBG view " + key + " c=" + mapCenter.East + "," + mapCenter.North + " send=" + sendRequests);
                 if (!key.Equals(layoutKey))
                 {
                     layoutKey = key;
@@ -1193,7 +1192,6 @@ namespace com.renvavo.amaze.engine
             {
                 return;
             }
-            Console.Error.WriteLine("DBG request pages");
             dataManager.removeRequestsFromQueue("RQMA", mapPagesList);
             dataManager.addMapPagesRequests(mapPagesList, MAX_PAGES_IN_REQUEST);
         }

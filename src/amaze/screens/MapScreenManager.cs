@@ -122,6 +122,7 @@ namespace com.renvavo.amaze.screens
 		private MenuItem menuItemMainMenu = null;
 		private MenuItem menuItemNightMode = null;
 		private MenuItem menuItemJumpToDestination = null;
+		private MenuItem menuItemMapType = null;
 
 		#endregion
 
@@ -267,6 +268,14 @@ namespace com.renvavo.amaze.screens
 				menuItemJumpToDestination.Text = AmazeDictionary.get("MJumpToDestination");
 				menuItemJumpToDestination.Click += new EventHandler(this.menuItemJumpToDestination_Click);
 
+				// The map types, as in the shortcut menu.
+				menuItemMapType = new MenuItem();
+				menuItemMapType.Text = AmazeDictionary.get(AmazeDictionary.TagTMap);
+				addMenuItem(menuItemMapType, AmazeDictionary.TagTMapVector, menuItemVectorMap_Click);
+				addMenuItem(menuItemMapType, AmazeDictionary.TagTMapRaster, menuItemRasterMap_Click);
+				addMenuItem(menuItemMapType, AmazeDictionary.TagTMapAerial, menuItemAerialMap_Click);
+				addMenuItem(menuItemMapType, AmazeDictionary.TagTHybrid, menuItemHybridMap_Click);
+
 				menuItemMainMenu = new MenuItem();
 				menuItemMainMenu.Text = AmazeDictionary.get("MMain");
 				menuItemMainMenu.Click += new EventHandler(this.menuItemMainMenu_Click);
@@ -346,6 +355,8 @@ namespace com.renvavo.amaze.screens
 					}
 				}
 			}
+
+			menuItemMapScreen.MenuItems.Add(menuItemMapType);
 
 			if (dataManager.isTbtRunning())
 			{
@@ -616,8 +627,8 @@ namespace com.renvavo.amaze.screens
 		}
 
 		/// <summary>
-		/// Adds a pin for each speed trap. This needs the feature to be exactly 1, not just
-		/// different from -1, and the user setting to be on.
+		/// Puts a pin on each cached speed trap, in place of the old ones. This needs the feature
+		/// to be exactly 1, not just different from -1, and the user setting to be on.
 		/// </summary>
 		public void addSpeedTrapPins()
 		{
@@ -627,6 +638,7 @@ namespace com.renvavo.amaze.screens
 			}
 			
 			ArrayList arrayList = dataManager.getMapSpeedTrapItems();
+			dataManager.removePin(PinnedItem.Type.SPEED_TRAP_PIN);
 				
 			Coord coord = null;
 
@@ -1190,6 +1202,17 @@ namespace com.renvavo.amaze.screens
 				dataManager.stopTbt();
 			}
 			screen.switchToNextScreen(MainFSM.SCREENS.SCREEN_MAIN_MENU);
+		}
+
+		/// <summary>
+		/// Adds to menu an item showing the dictionary text of textKey.
+		/// </summary>
+		private static void addMenuItem(MenuItem menu, string textKey, EventHandler click)
+		{
+			MenuItem item = new MenuItem();
+			item.Text = AmazeDictionary.get(textKey);
+			item.Click += click;
+			menu.MenuItems.Add(item);
 		}
 
 		protected void menuItemVectorMap_Click(System.Object sender, System.EventArgs e)

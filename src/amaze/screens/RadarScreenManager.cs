@@ -160,7 +160,7 @@ namespace com.renvavo.amaze.screens
 
             screen.ResumeLayout(false);
 
-            f.Dispose();
+            // f is not disposed: the two labels keep painting with it.
 
             // Takes the first position and heading snapshot, so that gpsCoord is set before
             // UpdateNotify compares against it.
@@ -487,6 +487,17 @@ namespace com.renvavo.amaze.screens
                 mileStoneContainer.Refresh();
             }
         }        
+
+        /// <summary>
+        /// Periodic tick: the traps and labels follow the position (UpdateNotify returns at once
+        /// when neither the position nor the traps changed).
+        /// </summary>
+        public override bool animate()
+        {
+            bool screenHasChanged = base.animate();
+            UpdateNotify(screenManagerId);
+            return screenHasChanged;
+        }
 
         public double getBodyMeterPerPixel()
         {

@@ -294,7 +294,6 @@ namespace com.renvavo.amaze.screens
         public override void CommNotify(ParsedResponse pr)
         {
             int typeRsp = pr.getType();
-System.Console.WriteLine("DBGHG type " + typeRsp + " id " + screenManagerId + " exo " + dataManager.IsParseExonymsFinished + " lang " + dataManager.IsLangWasChange() + " snd " + dataManager.SoundLangDone + " sndch " + dataManager.IsSoundWasChange() + " url " + dataManager.RegionServerURLDone + " msg " + dataManager.msgIdReginalDataLoaded);
 
             if ((typeRsp == 17) &&
                 (screenManagerId == SCREENS.SCREEN_REGIONAL_SETTINGS) &&

@@ -267,14 +267,10 @@ namespace com.renvavo.amaze.screens
                     currentControlLocation = new Point(0, 0);
 
                     // A Previous button is added only when this page does not start at the first
-                    // result.
+                    // result. Its room is kept above the rows; it is added after them, so that row
+                    // i is container control i on every page.
                     if (this.lastRouteSearchData.getFrom() > 0)
                     {
-                        currentControlLocation.X = LNScreen.StandardControlXStart;
-                        this.fieldIndex[BUTTON_PREVIOUS_RESULT] = screen.addButton(AmazeDictionary.get("LstPrv"), currentControlLocation, this.containerIndex);
-                        WinControl b = screen.getControl(this.fieldIndex[BUTTON_PREVIOUS_RESULT], this.containerIndex);
-                        b.Click += new EventHandler(this.buttonPreviousResult_click);
-                        currentControlLocation.X = 0;
                         currentControlLocation.Y += LNScreen.StandardButtonYOffset;
                     }
 
@@ -378,6 +374,13 @@ namespace com.renvavo.amaze.screens
                         currentControlLocation.Y += ctrl2.Size.Height;
                     }
 
+                    if (this.lastRouteSearchData.getFrom() > 0)
+                    {
+                        this.fieldIndex[BUTTON_PREVIOUS_RESULT] = screen.addButton(AmazeDictionary.get("LstPrv"), new Point(LNScreen.StandardControlXStart, 0), this.containerIndex);
+                        WinControl b = screen.getControl(this.fieldIndex[BUTTON_PREVIOUS_RESULT], this.containerIndex);
+                        b.Click += new EventHandler(this.buttonPreviousResult_click);
+                    }
+
                     // A Next button is added only when results remain beyond this page. Example:
                     // running index 10 + 10 rows < total 25.
                     if (this.lastRouteSearchData.getFromRunningIndex() + fdi.Length < this.lastRouteSearchData.getTotal())
@@ -424,9 +427,9 @@ namespace com.renvavo.amaze.screens
         }
 
         /// <summary>
-        /// Sets up the initial collapsed view. Level-1 rows are stacked from Y = 0 using their
-        /// stored heights, and level-2 rows are hidden. This happens only on the route results
-        /// screen; the last-results screen keeps the positions from the build.
+        /// Sets up the initial collapsed view. Level-1 rows are stacked from the first row's place
+        /// using their stored heights, and level-2 rows are hidden. This happens only on the route
+        /// results screen; the last-results screen keeps the positions from the build.
         /// </summary>
         private void arrangeItems(FormattedDirectionsItem[] formattedDirections)
         {
@@ -438,12 +441,10 @@ namespace com.renvavo.amaze.screens
             {
                 uiitems.LnSelectedLabel ctrl;
                 int totalNumOfItems = formattedDirections.Length;
-                int aboveX = 0;
+                int aboveX = screen.getControl(0, this.containerIndex).Location.Y;
 
                 for (int i = 0; i < totalNumOfItems; i++)
                 {
-                    // Container control i is assumed to be result row i. This holds only when no
-                    // Previous button was added before the rows.
                     ctrl = (uiitems.LnSelectedLabel)screen.getControl(i, this.containerIndex);
                     if (formattedDirections[i].getLevel() == 1)
                     {
@@ -530,7 +531,7 @@ namespace com.renvavo.amaze.screens
             // The screen stays disabled until the requested page arrives through CommNotify.
             this.screen.Enabled = false;
             this.menuItemMenu.MenuItems.Clear();
-            this.dataManager.SelectedResultIndex = Consts.FIRST_AVAILABLE_CONTROL_INDEX;
+            this.dataManager.SelectedRouteResultIndex = Consts.FIRST_AVAILABLE_CONTROL_INDEX;
             // Requests the previous page for the same source and destination.
             this.dataManager.addNewRouteRequest(this.dataManager.sourceGeoItem, this.dataManager.destGeoItem, false, ProviderData.StatusType.STATUS_PREV);
         }
@@ -550,7 +551,7 @@ namespace com.renvavo.amaze.screens
 
             this.screen.Enabled = false;
             this.menuItemMenu.MenuItems.Clear();
-            this.dataManager.SelectedResultIndex = Consts.FIRST_AVAILABLE_CONTROL_INDEX;
+            this.dataManager.SelectedRouteResultIndex = Consts.FIRST_AVAILABLE_CONTROL_INDEX;
             // Requests the next page for the same source and destination.
             this.dataManager.addNewRouteRequest(this.dataManager.sourceGeoItem, this.dataManager.destGeoItem, false, ProviderData.StatusType.STATUS_NEXT);
         }

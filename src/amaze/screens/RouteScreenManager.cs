@@ -250,10 +250,9 @@ namespace com.renvavo.amaze.screens
 
         private void menuItemClean_Click(object sender, EventArgs e)
         {
-            // Both points are cleared and the screen is refreshed through UpdateNotify, which can
-            // refill the start point from GPS.
-            dataManager.sourceGeoItem = null;
-            dataManager.destGeoItem = null;
+            // Both points, their flags and the route are cleared, as the map's Clear route does, and
+            // the screen is refreshed through UpdateNotify, which can refill the start point from GPS.
+            dataManager.resetRouteData(true);
             UpdateNotify(MainFSM.SCREENS.SCREEN_ROUTE);
         }
 

@@ -409,7 +409,7 @@ namespace com.renvavo.amaze.screens
 				screen.setMessage(AmazeDictionary.get("WCityZip"), 0, null, new AmazeDataObject(AmazeDictionary.get("CommandOk"), 0), screenManagerId);
 				return; // Message
 			}
-			else if (String.IsNullOrEmpty(geoi.getField(100)) && 
+			else if (String.IsNullOrEmpty(geoi.getField(GeoItem.STREET)) && 
 			         (!String.IsNullOrEmpty(geoi.getField(8)))
 			         )
 			{

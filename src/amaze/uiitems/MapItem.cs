@@ -394,7 +394,8 @@ namespace com.renvavo.amaze.uiitems
         /// </summary>
         protected override void OnMouseMove(MouseEventArgs e)
         {
-            if (!ShortcutMenuItem.getInstance().Open && map.pointerDragged(e.X, e.Y))
+            // Only a held stylus drags: a desktop pointer also moves with no button down.
+            if (e.Button != MouseButtons.None && !ShortcutMenuItem.getInstance().Open && map.pointerDragged(e.X, e.Y))
             {
                 this.ContextMenu = null;
                 // Dragging the map cancels the long press, so the menu never pops up after a pan.
@@ -434,7 +435,6 @@ namespace com.renvavo.amaze.uiitems
             bool consumed = false;
             DataManager dataManager = MainFSM.getInstance().m_dataManager;
             int keyCode = e.KeyValue;
-            Console.Error.WriteLine("DBG key " + keyCode + " rot=" + dataManager.getMap().getRotateEnable());
             switch (keyCode)
             {
                 case (int)Keys.Left: //left

@@ -169,7 +169,11 @@ namespace com.renvavo.amaze.uiitems
 				if (Visible)
 				{
 					PrepareToPaint();
-					BringToFront();
+					// An open shortcut menu stays on top, so its bar under this corner keeps working.
+					if (!ShortcutMenuItem.getInstance().Open)
+					{
+						BringToFront();
+					}
 					Refresh();
 				}
 			}

@@ -478,8 +478,6 @@ namespace com.renvavo.infra.ui
       this.contextMenuItemMap = new System.Windows.Forms.MenuItem();
       this.contextMenuItemMap.Text = AmazeDictionary.get("TMap");
       this.contextMenuItemMap.Click += new System.EventHandler(this.contextMenuItemLastMap_Click);
-      // The map item is added to its own submenu list.
-      this.contextMenuItemMap.MenuItems.Add(this.contextMenuItemMap);
 
       this.contextMenuItemRouteMenu = new System.Windows.Forms.MenuItem();
       this.contextMenuItemRouteMenu.Text = AmazeDictionary.get("TRout");
@@ -653,7 +651,7 @@ namespace com.renvavo.infra.ui
       DataManager dataManager = MainFSM.getInstance().m_dataManager;
       dataManager.sourceGeoItem = this.getSelectedGeoItem(Consts.whatSelectedItem.SOURCE);
       this.actionDataObject = new AmazeDataObject(
-                                                                    ((int)AmazeEventType.SELECT_FOR_ROUTE_EVENT_TYPE).ToString(),
+                                                                    ((int)AmazeEventType.SELECT_SOURCE_FOR_ROUTE_EVENT_TYPE).ToString(),
                                                                     (GeoItem)dataManager.sourceGeoItem);
       this.closeMessage();
     }

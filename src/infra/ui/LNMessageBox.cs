@@ -70,6 +70,12 @@ namespace com.renvavo.infra.ui
         /// </summary>
         private Form disabledScreen;
 
+        /// <summary>
+        /// The control of the disabled screen that had the focus: disabling the screen takes the
+        /// focus away (under Mono it does not come back by itself), so the box gives it back.
+        /// </summary>
+        private Control focusedControl;
+
         public LNMessageBox()
         {
             // The theme colours carry an alpha of 0, which a plain form refuses as BackColor.
@@ -310,6 +316,10 @@ namespace com.renvavo.infra.ui
                 if (disabledScreen != null)
                 {
                     disabledScreen.Enabled = true;
+                    if (focusedControl != null)
+                    {
+                        focusedControl.Focus();
+                    }
                 }
                 if (actionDataObject != null)
                 {
@@ -326,8 +336,25 @@ namespace com.renvavo.infra.ui
             if (isModal)
             {
                 disabledScreen = MainFSM.getInstance().CurrentScreenManager.screen;
+                focusedControl = focusedIn(disabledScreen);
                 disabledScreen.Enabled = false;
             }
+        }
+
+        /// <summary>
+        /// The control inside parent that has the focus, or null.
+        /// </summary>
+        private static Control focusedIn(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                Control focused = c.Focused ? c : focusedIn(c);
+                if (focused != null)
+                {
+                    return focused;
+                }
+            }
+            return null;
         }
 
         private MenuItem createSoftKey(AmazeDataObject button)

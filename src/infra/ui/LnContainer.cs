@@ -397,7 +397,8 @@ namespace com.renvavo.infra.ui
 				orgControlCount = Controls.Count;
 			}
 			catch (Exception e) {} // cant do anything - needed for resource dispose of items on dispose of container
-			if (Controls != null && orgControlCount > 0)
+			// A finalizer (disposing false) must not touch the children: the toolkit may be gone.
+			if (disposing && Controls != null && orgControlCount > 0)
 				for (int i = 0; i < orgControlCount; i++)
 				{
 					Controls[i].Dispose(); 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
 using System.Text;
@@ -35,6 +36,8 @@ namespace com.renvavo.infra.location.api
         private const int END_OF_FILE_WAIT_MS = 200;
 
         private const int DEMO_STEP_MS = 1000;
+
+        private const string PSEUDO_TERMINALS = "/dev/pts";
 
         private const double KNOTS_TO_METERS_PER_SECOND = 1852.0 / 3600.0;
 
@@ -122,9 +125,24 @@ namespace com.renvavo.infra.location.api
             }
         }
 
+        /// <summary>
+        /// The serial ports the system lists and, where there are any, the pseudo-terminals
+        /// (/dev/pts/N): the serial-like ports that GPS simulators offer.
+        /// </summary>
         public override string[] GetSerialPorts()
         {
-            return SerialPort.GetPortNames();
+            List<string> ports = new List<string>(SerialPort.GetPortNames());
+            if (Directory.Exists(PSEUDO_TERMINALS))
+            {
+                foreach (string pty in Directory.GetFiles(PSEUDO_TERMINALS))
+                {
+                    if (Path.GetFileName(pty) != "ptmx")
+                    {
+                        ports.Add(pty);
+                    }
+                }
+            }
+            return ports.ToArray();
         }
 
         /// <summary>
