@@ -58,8 +58,12 @@ namespace Amaze.Tests
             App.dismissMessages();
             App.menu(AmazeDictionary.get("MExit"));
             Assert.True(App.waitFor(() => App.message() == AmazeDictionary.get("MsgConfirmExit"), 30), App.message());
+            string reports = Path.Combine(App.DataDir, "reports.txt");
+            int sent = File.Exists(reports) ? File.ReadAllLines(reports).Length : 0;
             App.pressMessageKey(AmazeDictionary.get("BYes"));
             Assert.True(App.waitFor(() => App.Ended, 30));
+            // The final reports reach the server before the program ends.
+            Assert.Contains(File.ReadAllLines(reports).Skip(sent), line => line.Contains(" RQRP#"));
         }
     }
 }
