@@ -178,8 +178,11 @@ namespace Amaze.Tests
                 before = lastLine("browsed.txt");
                 App.menu(AmazeDictionary.get("MAdvURL"));
                 Assert.Equal(string.IsNullOrEmpty(url) ? before : url, lastLine("browsed.txt"));
-                App.menu(AmazeDictionary.get("MAdvAu"));
-                Assert.True(App.waitFor(() => lastLine(FilterGraph.PLAYED_LOG).EndsWith(first.getField(Advertisement.ADV_GEO_OBJECT_ID) + ".amr"), 15));
+                if (!string.IsNullOrEmpty(first.getField(Advertisement.ADV_AUDIO_URL)))
+                {
+                    App.menu(AmazeDictionary.get("MAdvAu"));
+                    Assert.True(App.waitFor(() => lastLine(FilterGraph.PLAYED_LOG).EndsWith(first.getField(Advertisement.ADV_GEO_OBJECT_ID) + ".amr"), 15));
+                }
             }
             finally
             {

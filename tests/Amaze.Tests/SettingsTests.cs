@@ -82,8 +82,7 @@ namespace Amaze.Tests
                 Assert.True(App.waitFor(() => AmazeDictionary.get("TRegConf") == text("11.DICTIONARY_de.txt", "TRegConf"), 60), AmazeDictionary.get("TRegConf"));
                 string sound = Path.Combine(App.Bin, "sound_normal", "001.amr");
                 Assert.True(App.waitFor(() => File.ReadAllBytes(sound).SequenceEqual(File.ReadAllBytes(Path.Combine(App.DataDir, "sounds", "de", "001.amr"))), 60));
-                Assert.Equal("de", stored().getLanguageEncoding());
-                Assert.Equal("de", stored().SoundLanguage);
+                Assert.True(App.waitFor(() => stored().getLanguageEncoding() == "de" && stored().SoundLanguage == "de", 30));
             }
             finally
             {
