@@ -199,24 +199,30 @@ namespace Amaze.Tests
             Assert.False(App.waitForScreen(MainFSM.SCREENS.SCREEN_RESULTS_FROM_SMS, 3));
 
             MessageInterceptor.deliver("LNT#3#smsdemo#smsdemo");
-            Assert.True(App.waitFor(() => App.Data.isFunctionalitySupported(com.renvavo.amaze.engine.Version.PROVIDER_TYPE_SMS) == 1, 20));
-            App.Data.userSettings.IsAllowSms = 0;
-            MessageInterceptor.deliver("LNT#1#13.3777#52.5163#Gate");
-            Assert.False(App.waitForScreen(MainFSM.SCREENS.SCREEN_RESULTS_FROM_SMS, 3));
+            try
+            {
+                Assert.True(App.waitFor(() => App.Data.isFunctionalitySupported(com.renvavo.amaze.engine.Version.PROVIDER_TYPE_SMS) == 1, 20));
+                App.Data.userSettings.IsAllowSms = 0;
+                MessageInterceptor.deliver("LNT#1#13.3777#52.5163#Gate");
+                Assert.False(App.waitForScreen(MainFSM.SCREENS.SCREEN_RESULTS_FROM_SMS, 3));
 
-            App.Data.userSettings.IsAllowSms = 1;
-            MessageInterceptor.deliver("LNT#1#13.3777#52.5163#Gate");
-            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_RESULTS_FROM_SMS, 20));
-            Coord gate = App.Data.geoItemFromSms.getCoordinate();
-            Assert.True(Math.Abs(gate.East - 389918) < 20 && Math.Abs(gate.North - 5819702) < 20, gate.East + "," + gate.North);
-            Assert.True(App.waitFor(() => App.controls().Any(c => c.Text == "Gate"), 10));
+                App.Data.userSettings.IsAllowSms = 1;
+                MessageInterceptor.deliver("LNT#1#13.3777#52.5163#Gate");
+                Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_RESULTS_FROM_SMS, 20));
+                Coord gate = App.Data.geoItemFromSms.getCoordinate();
+                Assert.True(Math.Abs(gate.East - 389918) < 20 && Math.Abs(gate.North - 5819702) < 20, gate.East + "," + gate.North);
+                Assert.True(App.waitFor(() => App.controls().Any(c => c.Text == "Gate"), 10));
 
-            MessageInterceptor.deliver("LNT#2#13.3889#52.5170#Spot");
-            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_ROUTE, 20), App.Main.CurrentScreenManager.getScreenManagerId() + " " + App.message());
-            Assert.Equal("Spot", App.Data.destGeoItem.getFavoriteNick());
-
-            MessageInterceptor.deliver("LNT#3#demo#demo");
-            Assert.True(App.waitFor(() => App.Data.isFunctionalitySupported(com.renvavo.amaze.engine.Version.PROVIDER_TYPE_SMS) != 1, 20));
+                App.dismissMessages();
+                MessageInterceptor.deliver("LNT#2#13.3889#52.5170#Spot");
+                Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_ROUTE, 20), App.Main.CurrentScreenManager.getScreenManagerId() + " " + App.message());
+                Assert.Equal("Spot", App.Data.destGeoItem.getFavoriteNick());
+            }
+            finally
+            {
+                MessageInterceptor.deliver("LNT#3#demo#demo");
+                Assert.True(App.waitFor(() => App.Data.isFunctionalitySupported(com.renvavo.amaze.engine.Version.PROVIDER_TYPE_SMS) != 1, 20));
+            }
         }
     }
 }
