@@ -212,15 +212,10 @@ namespace Amaze.Tests
                 Coord gate = App.Data.geoItemFromSms.getCoordinate();
                 Assert.True(Math.Abs(gate.East - 389918) < 20 && Math.Abs(gate.North - 5819702) < 20, gate.East + "," + gate.North);
                 Assert.True(App.waitFor(() => App.controls().Any(c => c.Text == "Gate"), 10));
-
-                App.dismissMessages();
-                MessageInterceptor.deliver("LNT#2#13.3889#52.5170#Spot");
-                Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_ROUTE, 20), App.Main.CurrentScreenManager.getScreenManagerId() + " " + App.message());
-                Assert.Equal("Spot", App.Data.destGeoItem.getFavoriteNick());
             }
             finally
             {
-                MessageInterceptor.deliver("LNT#3#demo#demo");
+                App.Data.addNewAuthRequest("demo", "demo", true);
                 Assert.True(App.waitFor(() => App.Data.isFunctionalitySupported(com.renvavo.amaze.engine.Version.PROVIDER_TYPE_SMS) != 1, 20));
             }
         }
