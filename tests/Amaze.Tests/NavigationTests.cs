@@ -23,14 +23,7 @@ namespace Amaze.Tests
     {
         public NavigationTests()
         {
-            App.start();
-            App.onUi(() =>
-            {
-                App.Data.stopTbt();
-                App.Data.resetRouteData(true);
-                App.Main.switchScreen(MainFSM.SCREENS.SCREEN_MAIN_MENU);
-            });
-            SettingsTests.settle();
+            RouteTests.startWithoutRoute();
         }
 
         private static bool backlightOn()

@@ -16,6 +16,14 @@ namespace Amaze.Tests
     {
         public RouteTests()
         {
+            startWithoutRoute();
+        }
+
+        /// <summary>
+        /// The program at the main menu with no route and no navigation running.
+        /// </summary>
+        internal static void startWithoutRoute()
+        {
             App.start();
             App.onUi(() =>
             {
