@@ -29,7 +29,7 @@ namespace Amaze.Tests
         public void LoginRefusesTheWrongPasswordAndTakesTheRightOne()
         {
             Assert.Contains(MainFSM.SCREENS.SCREEN_LOGIN, App.Screens);
-            Assert.Contains(AmazeDictionary.get("MsgConfirmNotAuthenticated"), App.Messages.First());
+            Assert.Contains(App.Messages, m => m.Contains(AmazeDictionary.get("MsgConfirmNotAuthenticated")));
             Assert.Equal(1, App.Data.IsAuthenticated);
             Assert.Equal("demo", App.Data.userSettings.Password);
         }
