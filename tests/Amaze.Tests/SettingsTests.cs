@@ -94,6 +94,15 @@ namespace Amaze.Tests
         }
 
         [Fact]
+        public void RegionalSettingsLabelsShowTheScreensColour()
+        {
+            App.onUi(() => App.Main.switchScreen(MainFSM.SCREENS.SCREEN_REGIONAL_SETTINGS));
+            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_REGIONAL_SETTINGS, 30));
+            App.onUi(() => Assert.Equal(App.Main.CurrentScreenManager.screen.BackColor,
+                App.controls().Single(c => c.Text == AmazeDictionary.get("FState")).BackColor));
+        }
+
+        [Fact]
         public void StateAndUnitsAreSavedAndAskForTheRegionsResources()
         {
             try

@@ -233,7 +233,7 @@ namespace com.renvavo.amaze.engine
 
         private static Color opaque(Color color)
         {
-            return (color.A == 0 && !color.IsNamedColor) ? Color.FromArgb(255, color) : color;
+            return (color.A == 0 && !color.IsNamedColor && !color.IsEmpty) ? Color.FromArgb(255, color) : color;
         }
 }
 }
