@@ -269,9 +269,9 @@ namespace com.renvavo.util
         }
 
         /// <summary>
-        /// Type 1 keeps only the digits. Type 3, a phone number, keeps the digits and a '+' before
-        /// them, dropping spaces, dashes, brackets and the like; text with no digits gives "". Any
-        /// other type returns the text unchanged.
+        /// Type 1 keeps only the digits. Type 3, a phone number, keeps the digits and a leading '+',
+        /// dropping spaces, dashes, brackets and the like, so a lone "+" stays as typed. Any other
+        /// type returns the text unchanged.
         /// </summary>
         public static string fixNumber(string number, int type)
         {
@@ -293,7 +293,7 @@ namespace com.renvavo.util
                     hasPlus = true;
                 }
             }
-            if (hasPlus && sb.Length > 0)
+            if (hasPlus)
             {
                 sb.Insert(0, '+');
             }

@@ -192,6 +192,26 @@ namespace Amaze.Tests
         }
 
         [Fact]
+        public void APhoneNumberTypedKeyByKeyIsSentAsWritten()
+        {
+            string sent = Microsoft.WindowsMobile.PocketOutlook.SmsMessage.SENT_LOG;
+            File.Delete(sent);
+            App.onUi(() => App.Main.switchScreen(MainFSM.SCREENS.SCREEN_TELL_A_FRIEND));
+            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_TELL_A_FRIEND, 20));
+            App.onUi(() =>
+            {
+                LNTextBox box = App.controls().OfType<LNTextBox>().Single();
+                box.Focus();
+                foreach (char key in "+49 170 5551234")
+                {
+                    box.SelectedText = key.ToString();
+                }
+            });
+            App.click(AmazeDictionary.get("BSend"));
+            Assert.Equal("+491705551234\t" + AmazeDictionary.get("MsgSmsDflt") + "\n", File.ReadAllText(sent));
+        }
+
+        [Fact]
         public void ALocationSmsIsTakenOnlyWhenTheAccountAndTheSettingsAllowIt()
         {
             // The demo account may not receive locations by SMS.

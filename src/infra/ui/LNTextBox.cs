@@ -50,11 +50,14 @@ namespace com.renvavo.infra.ui
         }
 
         /// <summary>
-        /// Assigning Text raises TextChanged again, so this runs once more on the fixed text.
+        /// Assigning Text raises TextChanged again, so this runs once more on the fixed text. The
+        /// caret stays after the typed text, less what the fixer dropped.
         /// </summary>
         private void validate(object sender, EventArgs e)
         {
+            int caret = SelectionStart + StringUtils.fixNumber(Text, Type).Length - Text.Length;
             Text = StringUtils.fixNumber(Text, Type);
+            SelectionStart = Math.Max(caret, 0);
         }
 
         #region Event handlers
