@@ -78,7 +78,8 @@ namespace LlpStandIn
         /// answer is RSRO with one route: time, distance, its coordinates and the formatted (mode
         /// 1) or driving (mode 0) directions from..to; a later page of formatted directions is sent
         /// as the second routing block (mode 2). No route gives category 0 with the error noroute
-        /// of directions.txt.
+        /// of directions.txt; a navigation route (mode 0) for an account without the turn-by-turn
+        /// bit (flags % 100, bit 1) gets the error notbt of directions.txt instead.
         /// </summary>
         private string answerRoute(Exchange ex)
         {
@@ -99,6 +100,10 @@ namespace LlpStandIn
 
             Dictionary<string, string> texts = readDirectionTexts(t[19]);
             string head = "RSRO#1#" + t[2] + "#" + t[7] + "#";
+            if (mode == 0 && int.Parse(ex.Account.Flags) % 100 % 2 == 0)
+            {
+                return head + "0#" + enc(texts["notbt.description"]) + "#" + texts["notbt.major"] + "#" + texts["notbt.minor"] + "#";
+            }
             Func<Stretch, bool> usable = s => !(s.Flags.Contains("foot") && !walking) && !(s.Flags.Contains("car") && walking)
                 && !(s.Flags.Contains("toll") && avoidTolls) && !(s.Flags.Contains("ferry") && !useFerries);
             StreetNetwork net = readStreets();

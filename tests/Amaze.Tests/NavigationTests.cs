@@ -5,6 +5,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using com.directshow;
 using com.renvavo.amaze.dataitems;
@@ -19,11 +20,30 @@ using static Amaze.Tests.RouteTests;
 
 namespace Amaze.Tests
 {
-    public class NavigationTests
+    public class NavigationTests : IDisposable
     {
         public NavigationTests()
         {
             RouteTests.startWithoutRoute();
+            paid(true);
+        }
+
+        public void Dispose()
+        {
+            paid(false);
+        }
+
+        /// <summary>
+        /// Gives the demo account the turn-by-turn bit (guidance is the paid service) or takes it
+        /// away again, in the test run's copy of the server's accounts.txt; the program takes the
+        /// flags from the server's next answer.
+        /// </summary>
+        private static void paid(bool on)
+        {
+            string file = Path.Combine(App.DataDir, "accounts.txt");
+            File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), @"^(demo\s+demo\s+)(\d+)", m => m.Groups[1].Value + (int.Parse(m.Groups[2].Value) / 2 * 2 + (on ? 1 : 0)), RegexOptions.Multiline));
+            App.Data.addNewResourceRequest(new[] { LLPManager.LLP_RESOURCE_ID_GET_VERSION });
+            Assert.True(App.waitFor(() => App.Data.isFunctionalitySupported(com.renvavo.amaze.engine.Version.PROVIDER_TYPE_TBT) == (on ? 1 : 0), 20));
         }
 
         private static bool backlightOn()

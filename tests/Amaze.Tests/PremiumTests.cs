@@ -2,6 +2,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using com.renvavo.amaze.engine;
+using com.renvavo.amaze.screens;
+using com.renvavo.amaze.uiitems;
 using com.renvavo.util;
 using Xunit;
 
@@ -39,12 +41,29 @@ namespace Amaze.Tests
         }
 
         [Fact]
-        public void TheUnpaidAccountGetsTheTeaserThatLeadsToPremium()
+        public void TheUnpaidAccountIsRefusedGuidanceAndTheRasterMapWithTheTeaserThatLeadsToPremium()
         {
-            // The unpaid account: screens of paid functions (radar, weather, map) call the teaser.
+            // A demo drive: the server refuses the navigation route with its own text.
             Assert.Equal(0, App.Data.isFunctionalitySupported(2000001));
-            App.onUi(() => App.Main.CurrentScreenManager.addTeaserMessage());
+            RouteTests.startWithoutRoute();
+            RouteTests.routeScreen(RouteTests.place(390692, 5819500), RouteTests.place(391100, 5819795));
+            App.click(AmazeDictionary.get("NavDemo"));
+            string refusal = File.ReadAllLines(Path.Combine(App.DataDir, "directions.txt")).First(l => l.StartsWith("notbt.description=")).Split('=')[1];
+            Assert.True(App.waitFor(() => App.controls().Any(c => c.Visible && c.Text == refusal), 20));
+            Assert.False(App.Data.isTbtOn());
+            App.onUi(() => App.Data.resetRouteData(true));
+
+            // The map's soft menu offers no raster map; the shortcut menu's raster icon gives the teaser.
+            App.onUi(() => ScreenManagerHelper.openMapScreen(-1, 0, null));
+            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MAP, 10));
+            WeatherTests.openMenu();
+            string[] offered = null;
+            App.onUi(() => offered = App.Main.CurrentScreenManager.screen.Menu.MenuItems[0].MenuItems.Cast<MenuItem>().SelectMany(m => m.MenuItems.Cast<MenuItem>()).Select(m => m.Text).ToArray());
+            Assert.Contains(AmazeDictionary.get(AmazeDictionary.TagTMapVector), offered);
+            Assert.DoesNotContain(AmazeDictionary.get(AmazeDictionary.TagTMapRaster), offered);
+            App.onUi(() => ShortcutMenuItem.getInstance().itemAction(ShortcutMenuItem.BOTTOM_INNER_BAR_ICON_PREF + ShortcutMenuItem.BOTTOM_INNER_BAR_MAP_MODE_RASTER));
             Assert.True(App.waitFor(() => App.message() == AmazeDictionary.get("MsgTeaserText"), 30), App.message());
+            Assert.NotEqual(DataManager.MAP_TYPE_RASTER, App.Data.getMap().getMapType());
             App.pressMessageKey(AmazeDictionary.get("MsgTeaserRegisterNow"));
             Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MENU_PREMIUM, 30));
         }

@@ -268,11 +268,13 @@ namespace com.renvavo.amaze.screens
 				menuItemJumpToDestination.Text = AmazeDictionary.get("MJumpToDestination");
 				menuItemJumpToDestination.Click += new EventHandler(this.menuItemJumpToDestination_Click);
 
-				// The map types, as in the shortcut menu.
+				// The map types, as in the shortcut menu; raster only where it is allowed (the
+				// shortcut menu's raster icon shows the teaser otherwise).
 				menuItemMapType = new MenuItem();
 				menuItemMapType.Text = AmazeDictionary.get(AmazeDictionary.TagTMap);
 				addMenuItem(menuItemMapType, AmazeDictionary.TagTMapVector, menuItemVectorMap_Click);
-				addMenuItem(menuItemMapType, AmazeDictionary.TagTMapRaster, menuItemRasterMap_Click);
+				if (dataManager.isFunctionalitySupported(StorageManager.FS_MAP_RASTER) == DataManager.ALLOWED)
+					addMenuItem(menuItemMapType, AmazeDictionary.TagTMapRaster, menuItemRasterMap_Click);
 				addMenuItem(menuItemMapType, AmazeDictionary.TagTMapAerial, menuItemAerialMap_Click);
 				addMenuItem(menuItemMapType, AmazeDictionary.TagTHybrid, menuItemHybridMap_Click);
 
