@@ -191,6 +191,33 @@ namespace Amaze.Tests
             Assert.True(App.waitFor(loaded, 15));
         }
 
+        /// <summary>
+        /// After a navigation mode is picked the map follows the GPS, so the reopened menu has
+        /// other sub-modes and opens on its first, the map types. The marked item, the one the
+        /// tooltip names and Enter acts on, is that open sub-mode.
+        /// </summary>
+        [Fact]
+        public void AfterANavigationModeTheShortcutMenuNamesTheSubModeItOpensOn()
+        {
+            const string mapTypes = "app\\top_mapType.png";
+            openMap();
+            ShortcutMenuItem menu = ShortcutMenuItem.getInstance();
+            Action tapMenuButton = () => App.onUi(() => mouse("OnMouseDown", MouseButtons.Left, mapItem.Width / 2, mapItem.Height - 2));
+            tapMenuButton();
+            App.onUi(() => menu.itemAction("app\\top_navigationMode.png"));
+            fire(PREF + ShortcutMenuItem.BOTTOM_INNER_BAR_NAV_ROTATE);
+            App.dismissMessages();
+            tapMenuButton();
+            Assert.True(menu.Open);
+            Assert.Equal(mapTypes, menu.getSelectedTopBarImageName());
+            App.onUi(() => typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { new KeyEventArgs(Keys.Enter) }));
+            Assert.Equal(mapTypes, menu.getSelectedTopBarImageName());
+            App.onUi(() => menu.updateShortcutMenuStatus(false, true));
+            fire(PREF + ShortcutMenuItem.BOTTOM_INNER_BAR_NAV_HEADUP);
+            fire(PREF + ShortcutMenuItem.BOTTOM_INNER_BAR_CENTER_GPS);
+            Assert.False(map.isCenterByGps());
+        }
+
         [Fact]
         public void TheShortcutMenuZoomBarSetsTheScaleAndTheScaleBarFollows()
         {

@@ -317,8 +317,6 @@ namespace com.renvavo.amaze.uiitems
             if (tabs.Contains(iconName))
             {
                 selectTab(iconName);
-                markedKey = iconName;
-                markedValue = -1;
                 Invalidate();
             }
             fire(iconName);
@@ -488,11 +486,13 @@ namespace com.renvavo.amaze.uiitems
 
         /// <summary>
         /// A favourites bar opens on the page of the selected favourite; the zoom bar on the map's
-        /// current scale.
+        /// current scale. The mark (and so the tooltip) moves to the selected sub-mode.
         /// </summary>
         private void selectTab(string tab)
         {
             selectedTab = tab;
+            markedKey = tab;
+            markedValue = -1;
             listPageStart = 0;
             if (tab == TOP_BAR_FAVORITES)
             {
