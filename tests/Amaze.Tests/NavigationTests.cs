@@ -12,6 +12,7 @@ using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.screens;
 using com.renvavo.amaze.tbt;
+using com.renvavo.amaze.uiitems;
 using com.renvavo.infra.location.api;
 using com.renvavo.infra.ui;
 using LlpStandIn;
@@ -98,6 +99,26 @@ namespace Amaze.Tests
 
             menu("StopNav");
             Assert.True(App.waitFor(() => !App.Data.isTbtOn() && !App.Data.isNavigationInDemoMode() && !backlightOn(), 10));
+        }
+
+        [Fact]
+        public void TheShortcutMenuOffersTheRadarDuringADemo()
+        {
+            const string cameraReports = "app\\top_cameraReports.png";
+            routeScreen(place(390692, 5819500), place(391100, 5819795));
+            navigate("NavDemo");
+            ShortcutMenuItem shortcut = ShortcutMenuItem.getInstance();
+            App.onUi(() =>
+            {
+                shortcut.updateShortcutMenuStatus(true, true);
+                App.Main.CurrentScreenManager.handleShortcutMenuAction(ShortcutMenuItem.TOP_BAR_HAMBURGER);
+                shortcut.itemAction(cameraReports);
+            });
+            Assert.Equal(cameraReports, shortcut.getSelectedTopBarImageName());
+            App.onUi(() => shortcut.itemAction(Consts.RADAR_PATH));
+            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_RADAR, 10));
+            menu("StopNav");
+            Assert.True(App.waitFor(() => !App.Data.isTbtOn() && !App.Data.isNavigationInDemoMode(), 10));
         }
 
         [Fact]

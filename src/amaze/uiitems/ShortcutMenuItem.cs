@@ -414,6 +414,7 @@ namespace com.renvavo.amaze.uiitems
                     return modeTabs;
                 case ShortcutMenuMode.MODE_SCREEN_ARROW_DEMO_ROUTE:
                     modeTabs.Add(TOP_BAR_DEMO_SPEED);
+                    modeTabs.Add(TOP_BAR_CAMERA_REPORTS);
                     break;
                 case ShortcutMenuMode.MODE_SCREEN_ARROW_REAL_ROUTE:
                 case ShortcutMenuMode.MODE_SCREEN_ARROW_REAL_ROUTE_RTTI:
@@ -433,6 +434,7 @@ namespace com.renvavo.amaze.uiitems
                         case ShortcutMenuMode.MODE_MAP_STREET_DEMO:
                         case ShortcutMenuMode.MODE_MAP_AERIAL_DEMO:
                             modeTabs.Add(TOP_BAR_DEMO_SPEED);
+                            modeTabs.Add(TOP_BAR_CAMERA_REPORTS);
                             break;
                         case ShortcutMenuMode.MODE_MAP_STREET_DEMO_WALK:
                         case ShortcutMenuMode.MODE_MAP_AERIAL_DEMO_WALK:
