@@ -116,6 +116,21 @@ namespace Amaze.Tests
         }
 
         [Fact]
+        public void BackAfterAForecastAskedOnTheMapLeadsBackToTheMap()
+        {
+            App.onUi(() => ScreenManagerHelper.openMapScreen(-1, 0, null));
+            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MAP, 10));
+            openMenu();
+            App.menu(AmazeDictionary.get("TRouteWthFromMap"));
+            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_WEATHER, 10));
+            searchAndCheckForecast();
+            App.menu(AmazeDictionary.get("BBack"));
+            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_WEATHER, 10));
+            App.menu(AmazeDictionary.get("BBack"));
+            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MAP, 10));
+        }
+
+        [Fact]
         public void MapWeatherGetsTheStationInTheVisibleAreaAndHides()
         {
             Coord center = new Coord(391580, 5820380, 33, true);
