@@ -120,6 +120,7 @@ namespace Amaze.Tests
         {
             App.onUi(() => ScreenManagerHelper.openMapScreen(-1, 0, null));
             Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MAP, 10));
+            App.onUi(() => App.Data.getMap().setCenterByGps(false));
             openMenu();
             App.menu(AmazeDictionary.get("TRouteWthFromMap"));
             Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_WEATHER, 10));
