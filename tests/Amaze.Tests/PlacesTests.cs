@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.screens;
 using com.renvavo.amaze.storage;
+using com.renvavo.amaze.uiitems;
 using com.renvavo.amaze.multimedia.image;
 using com.renvavo.infra.ui;
 using com.renvavo.util;
@@ -183,6 +185,42 @@ namespace Amaze.Tests
                     App.menu(AmazeDictionary.get("MAdvAu"));
                     Assert.True(App.waitFor(() => lastLine(FilterGraph.PLAYED_LOG).EndsWith(first.getField(Advertisement.ADV_GEO_OBJECT_ID) + ".amr"), 15));
                 }
+            }
+            finally
+            {
+                ads.reset();
+                App.waitFor(() => !(App.Main.msgBoxCurrent is ExposedMessageBox) && LNScreen.messageQueue.Count == 0, 30);
+            }
+        }
+
+        [Fact]
+        public void AResultsOptionsActOnTheSelectedRowWhileAnAdPopsUpOverTheList()
+        {
+            AdvertisementManager ads = App.Data.getAdvertisementManager();
+            try
+            {
+                App.Data.addNewSponsorshipAdvertisementRequest(";Mode=Ads", 9, CommRequest.COMM_REQUEST_CODE_ADVERTISEMENT);
+                Assert.True(App.waitFor(() => ads.hasAdvertisements(), 15));
+                GeoItem query = new GeoItem();
+                query.setStateKey("BE");
+                query.setMainCity("Berlin");
+                query.setStreet("Unter den Linden");
+                query.setHouseNumber("5");
+                App.onUi(() =>
+                {
+                    App.Data.addNewSearchRequest(query, -1, App.Data.userSettings.GeoCodeProviderId);
+                    App.Main.switchScreen(MainFSM.SCREENS.SCREEN_RESULTS_ADDRESS);
+                });
+                Assert.True(App.waitFor(() => App.controls().OfType<LnSelectedLabel>().Any(l => l.Focused), 20));
+                // The next ad pops up over the list; the list keeps its selected row.
+                LNMessageBox before = App.Main.msgBoxCurrent;
+                Assert.True(App.waitFor(() => App.Main.msgBoxCurrent is ExposedMessageBox && App.Main.msgBoxCurrent != before && App.Main.msgBoxCurrent.Visible, 20));
+                GeoItem selected = (GeoItem)App.Data.getLastSearchData().getResultList()[0];
+                App.onUi(() => typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(App.Main.CurrentScreenManager.screen.Menu.MenuItems[0].MenuItems[0], new object[] { EventArgs.Empty }));
+                App.menu(AmazeDictionary.get("TMap"));
+                Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MAP, 10));
+                Assert.Equal(selected.getCoordinate().East, App.Data.getMapCenter().East);
             }
             finally
             {

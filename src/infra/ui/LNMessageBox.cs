@@ -71,8 +71,8 @@ namespace com.renvavo.infra.ui
         private Form disabledScreen;
 
         /// <summary>
-        /// The control of the disabled screen that had the focus: disabling the screen takes the
-        /// focus away (under Mono it does not come back by itself), so the box gives it back.
+        /// The control of the screen underneath that had the focus: it keeps the focus while the
+        /// box is shown, so the screen keeps its selected row.
         /// </summary>
         private Control focusedControl;
 
@@ -316,10 +316,6 @@ namespace com.renvavo.infra.ui
                 if (disabledScreen != null)
                 {
                     disabledScreen.Enabled = true;
-                    if (focusedControl != null)
-                    {
-                        focusedControl.Focus();
-                    }
                 }
                 if (actionDataObject != null)
                 {
@@ -333,10 +329,10 @@ namespace com.renvavo.infra.ui
 
         private void disableScreen(bool isModal)
         {
+            focusedControl = focusedIn(MainFSM.getInstance().CurrentScreenManager.screen);
             if (isModal)
             {
                 disabledScreen = MainFSM.getInstance().CurrentScreenManager.screen;
-                focusedControl = focusedIn(disabledScreen);
                 disabledScreen.Enabled = false;
             }
         }
@@ -380,11 +376,21 @@ namespace com.renvavo.infra.ui
         }
 
         /// <summary>
-        /// A non-modal box does not take the focus from the screen.
+        /// Mono gives the focus to a form it shows (whatever ShowWithoutActivation says), but the
+        /// box has nothing to focus: the screen's control gets it back. A disabled screen takes no
+        /// focus, so it is enabled for that moment.
         /// </summary>
-        protected override bool ShowWithoutActivation
+        protected override void SetVisibleCore(bool value)
         {
-            get { return disabledScreen == null; }
+            base.SetVisibleCore(value);
+            if (value && focusedControl != null)
+            {
+                Form screen = focusedControl.FindForm();
+                bool enabled = screen.Enabled;
+                screen.Enabled = true;
+                focusedControl.Focus();
+                screen.Enabled = enabled;
+            }
         }
 
         /// <summary>
