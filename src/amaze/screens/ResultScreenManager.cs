@@ -678,13 +678,10 @@ namespace com.renvavo.amaze.screens
 			}
 			UpdateNotify(this.screenManagerId);
 			
-			// The screen was disabled when a page was requested. It is re-enabled only when no
-			// advertisement is exposed.
-			if (this.dataManager.getAdvertisementManager().getExposedAdvertisementsCounter() < 1)
-			{
-				this.screen.Enabled = true;
-				this.setFocus();
-			}
+			// The screen was disabled when a page was requested. An advertisement shown over it
+			// leaves it in use (LNMessageBox), so the page gets its selected row at once.
+			this.screen.Enabled = true;
+			this.setFocus();
 
 			this.notifyToCheckAdvertisementHideCondition();
 			base.CommNotify(pr);

@@ -316,6 +316,12 @@ namespace com.renvavo.infra.ui
                 if (disabledScreen != null)
                 {
                     disabledScreen.Enabled = true;
+                    // As after loseFocus, the screen's manager selects a row when the screen has
+                    // none: a list built while the box was up (a page of route results).
+                    if (disabledScreen == MainFSM.getInstance().CurrentScreenManager.screen && focusedIn(disabledScreen) == null)
+                    {
+                        MainFSM.getInstance().CurrentScreenManager.setFocus();
+                    }
                 }
                 if (actionDataObject != null)
                 {
@@ -378,7 +384,9 @@ namespace com.renvavo.infra.ui
         /// <summary>
         /// Mono gives the focus to a form it shows (whatever ShowWithoutActivation says), but the
         /// box has nothing to focus: the screen's control gets it back. A disabled screen takes no
-        /// focus, so it is enabled for that moment.
+        /// focus, so it is enabled for that. Under Mono the screen's menus stay open to the user
+        /// under a box, so below a floating box (an ad, a notice) it stays enabled, and a tap
+        /// still selects the row the screen's menus act on; a box with buttons keeps it disabled.
         /// </summary>
         protected override void SetVisibleCore(bool value)
         {
@@ -389,7 +397,7 @@ namespace com.renvavo.infra.ui
                 bool enabled = screen.Enabled;
                 screen.Enabled = true;
                 focusedControl.Focus();
-                screen.Enabled = enabled;
+                screen.Enabled = enabled || isFloating;
             }
         }
 
