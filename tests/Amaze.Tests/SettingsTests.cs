@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using com.renvavo.amaze.engine;
+using com.renvavo.infra.lntimer;
 using com.renvavo.infra.ui;
 using Xunit;
 
@@ -58,11 +59,13 @@ namespace Amaze.Tests
         }
 
         /// <summary>
-        /// The settings as a new start of the program reads them from storage.
+        /// The settings as read back from the stored files by a fresh DataManager in this process,
+        /// as MainFSM.start reads them (the program is not restarted); its timer task is dropped.
         /// </summary>
         private static com.renvavo.amaze.datatypes.UserSetttings stored()
         {
             DataManager second = new DataManager(App.Main);
+            LNTimer.getInstance().removeTask(second);
             second.initAppFromFileSystem();
             return second.userSettings;
         }
@@ -122,7 +125,7 @@ namespace Amaze.Tests
         }
 
         [Fact]
-        public void GeneralSettingsAreSavedAndReadAgainAfterARestart()
+        public void GeneralSettingsAreSavedAndReadBackFromTheStoredFiles()
         {
             string[] keys = { "FConfTips", "showSpeedTraps", "showStreetTags", "showTooltipsInShortcutMenu", "AllowSMS" };
             Func<com.renvavo.amaze.datatypes.UserSetttings, bool[]> values = us => new[] { us.IsShowTips == 1, us.IsShowSpeedTraps == 1,

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using com.renvavo.amaze.engine;
 using com.renvavo.amaze.storage;
+using com.renvavo.infra.lntimer;
 using Xunit;
 
 namespace Amaze.Tests
@@ -35,10 +36,12 @@ namespace Amaze.Tests
         }
 
         [Fact]
-        public void SecondRunGoesStraightToTheMainMenu()
+        public void TheStoredFilesOfTheFirstRunLeadAFreshDataManagerToTheMainMenu()
         {
-            // A second start reads what the first run stored, as MainFSM.start does.
+            // No restart: a fresh DataManager in this process reads what the first run stored, as
+            // MainFSM.start does; its timer task is dropped so it does not tick on.
             DataManager second = new DataManager(App.Main);
+            LNTimer.getInstance().removeTask(second);
             second.initAppFromFileSystem();
             Assert.Equal(MainFSM.SCREENS.SCREEN_MAIN_MENU, second.checkLoadingSequenceDone());
         }
