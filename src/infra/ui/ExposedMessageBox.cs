@@ -141,9 +141,7 @@ namespace com.renvavo.infra.ui
 
           var g = this.CreateGraphics();
           var size = g.MeasureString(lblText.Text, lblText.Font);
-          // The font is measured here and then disposed, so the label ends up with a disposed font
-          // object.
-          font.Dispose();
+          // The font is not disposed: the label keeps painting with it.
           g.Dispose();
 
           heightTextFieldOne = size.ToSize().Height;
