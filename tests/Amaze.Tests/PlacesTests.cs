@@ -151,31 +151,6 @@ namespace Amaze.Tests
         }
 
         [Fact]
-        public void ATipAdShowsItsTextInAFontThatStillDraws()
-        {
-            AdvertisementManager ads = App.Data.getAdvertisementManager();
-            try
-            {
-                App.Data.addNewSponsorshipAdvertisementRequest(";Mode=Ads", 9, CommRequest.COMM_REQUEST_CODE_ADVERTISEMENT);
-                Assert.True(App.waitFor(() => ads.hasAdvertisements(), 15));
-                string id = rows("ads.txt").First(a => a[1] == "Tip")[0];
-                Advertisement tip = ads.getAdvertisements().First(a => a.getField(Advertisement.ADV_GEO_OBJECT_ID) == id);
-                // Shown as the ad menu's description shows an ad: a text ad is a label of the box.
-                App.onUi(() => App.Main.CurrentScreenManager.screen.setExposedMessage(new System.Collections.ArrayList { tip }, 3, MainFSM.SCREENS.ALL_SCREENS, true, false));
-                Label label = null;
-                Assert.True(App.waitFor(() => (label = App.Main.msgBoxCurrent.Controls.OfType<Label>().FirstOrDefault(l => l.Text == tip.getField(Advertisement.ADV_TEXT))) != null, 30));
-                int height = 0;
-                App.onUi(() => height = label.Font.Height);
-                Assert.True(height > 0);
-            }
-            finally
-            {
-                ads.reset();
-                App.waitFor(() => !(App.Main.msgBoxCurrent is ExposedMessageBox) && LNScreen.messageQueue.Count == 0, 30);
-            }
-        }
-
-        [Fact]
         public void SalesAndCouponsListTheAdsNearbyAndActOnThem()
         {
             AdvertisementManager ads = App.Data.getAdvertisementManager();
@@ -210,6 +185,16 @@ namespace Amaze.Tests
                     App.menu(AmazeDictionary.get("MAdvAu"));
                     Assert.True(App.waitFor(() => lastLine(FilterGraph.PLAYED_LOG).EndsWith(first.getField(Advertisement.ADV_GEO_OBJECT_ID) + ".amr"), 15));
                 }
+                // A tip has no image: shown as the ad menu's description shows an ad, its text is a
+                // label of the box, painted with a font that must still draw.
+                Advertisement tip = new Advertisement(ads.getAdvertisements().First(a => a.getField(Advertisement.ADV_GEO_OBJECT_ID) == rows("ads.txt").First(r => r[1] == "Tip")[0]));
+                tip.setMinDuration(1);
+                App.onUi(() => App.Main.CurrentScreenManager.screen.setExposedMessage(new System.Collections.ArrayList { tip }, 3, MainFSM.SCREENS.ALL_SCREENS, true, false));
+                Label label = null;
+                Assert.True(App.waitFor(() => (label = App.Main.msgBoxCurrent.Controls.OfType<Label>().FirstOrDefault(l => l.Text == tip.getField(Advertisement.ADV_TEXT))) != null, 30));
+                int height = 0;
+                App.onUi(() => height = label.Font.Height);
+                Assert.True(height > 0);
             }
             finally
             {
