@@ -226,7 +226,10 @@ namespace LlpStandIn
                 + session + "#0#" + enc(ex.Account.Reregister) + "#"
                 + "$$RSSE#0#0#" + ex.Account.Flags + "#"
                 + "$$RSAP#0#0#"
-                + "$$" + main;
+                // The client's tokenizer takes empty tokens at the very end for the end of the
+                // reply (no more tokens), so a main section ending in empty fields gets a closing
+                // "$$" after them. Not always: the RSGO parser reads on when any byte follows.
+                + "$$" + main + (main.EndsWith("##") ? "$$" : "");
             Console.WriteLine("POST " + rq.Text.Substring(0, Math.Min(rq.Text.Length, 100)).Replace("\n", " ")
                 + " [user '" + rq.User + "' flags " + ex.Account.Flags + "]");
             ctx.Response.Headers.Add("Cookie", "LNSessionID=" + session);

@@ -36,7 +36,7 @@ namespace Amaze.Tests
         /// <summary>
         /// Opens the Options submenu of the current screen, as the user does before picking one.
         /// </summary>
-        private static void options()
+        internal static void options()
         {
             App.onUi(() => typeof(System.Windows.Forms.MenuItem).GetMethod("OnPopup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(App.Main.CurrentScreenManager.screen.Menu.MenuItems[0].MenuItems[0], new object[] { EventArgs.Empty }));

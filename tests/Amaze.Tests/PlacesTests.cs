@@ -151,6 +151,25 @@ namespace Amaze.Tests
         }
 
         [Fact]
+        public void PeopleByNameCallTheLastOne()
+        {
+            openSearch("MSearchWhitePages", MainFSM.SCREENS.SCREEN_MENU_SEARCH_WP, "ByName", MainFSM.SCREENS.SCREEN_SEARCH_WP);
+            App.onUi(() =>
+            {
+                App.controls().OfType<ComboBox>().First().Text = "Berlin";
+                App.controls().OfType<ComboBox>().Last().Text = "Schmidt";
+            });
+            searchAndWait(MainFSM.SCREENS.SCREEN_RESULTS_WHITE_PAGES);
+            Assert.Equal(new[] { "Anna Schmidt", "Max Schmidt" }, names());
+            // The last result ends the server's answer with its empty category fields. Opening the
+            // options puts it in the history, which the call then compares it with.
+            App.onUi(() => App.controls().OfType<LnSelectedLabel>().Last(l => l.Text.Contains("Max Schmidt")).Focus());
+            FavoritesAndSmsTests.options();
+            App.menu(AmazeDictionary.get("Call"));
+            Assert.Equal(StringUtils.fixNumber("+49 30 5550404", 3), lastLine("calls.txt"));
+        }
+
+        [Fact]
         public void SalesAndCouponsListTheAdsNearbyAndActOnThem()
         {
             AdvertisementManager ads = App.Data.getAdvertisementManager();
