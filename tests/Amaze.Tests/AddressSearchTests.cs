@@ -77,7 +77,7 @@ namespace Amaze.Tests
             Assert.Equal(10, first.getResultList().Length);
             App.click(AmazeDictionary.get("LstNxt"));
             Assert.True(App.waitFor(() => App.Data.getLastSearchData().getPage() == 2 && App.Data.getLastSearchData().getResultList().Length == streets - 10, 20));
-            Assert.NotNull(App.controls().FirstOrDefault(c => c.Text == AmazeDictionary.get("LstPrv")));
+            Assert.True(App.waitFor(() => App.controls().Any(c => c.Text == AmazeDictionary.get("LstPrv")), 20));
         }
 
         [Fact]
