@@ -134,6 +134,12 @@ namespace com.renvavo.infra.ui
             : this()
         {
             createFloatingMessageBox(owner, textOrImageObject, durationInSec, messageStyle, isModal);
+            // MainFSM takes the message from the queue before it makes the box: a removal in
+            // between found no box and only left the id for the queue, so the box closes now.
+            if (messageItem != null && MainFSM.getInstance().m_dataManager.msgToDeleteFromQueue.Contains(messageItem.Id))
+            {
+                closeMessage();
+            }
         }
 
         public bool IsFloating
