@@ -72,25 +72,35 @@ namespace Amaze.Tests
         /// </summary>
         private static void watch()
         {
-            string lastMessage = null;
             while (true)
             {
-                MainFSM main = Main;
-                var sm = main == null ? null : main.CurrentScreenManager;
-                lock (Screens)
-                {
-                    if (sm != null && (Screens.Count == 0 || Screens[Screens.Count - 1] != sm.getScreenManagerId()))
-                    {
-                        Screens.Add(sm.getScreenManagerId());
-                    }
-                    string text = main == null ? null : message();
-                    if (text != null && text != lastMessage)
-                    {
-                        Messages.Add(text);
-                    }
-                    lastMessage = text;
-                }
+                record();
                 Thread.Sleep(50);
+            }
+        }
+
+        private static string lastMessage;
+
+        /// <summary>
+        /// Records the screen and message shown now; the start calls it too before it answers a
+        /// screen or message, so that none goes by between two looks of the watcher.
+        /// </summary>
+        private static void record()
+        {
+            MainFSM main = Main;
+            var sm = main == null ? null : main.CurrentScreenManager;
+            lock (Screens)
+            {
+                if (sm != null && (Screens.Count == 0 || Screens[Screens.Count - 1] != sm.getScreenManagerId()))
+                {
+                    Screens.Add(sm.getScreenManagerId());
+                }
+                string text = main == null ? null : message();
+                if (text != null && text != lastMessage)
+                {
+                    Messages.Add(text);
+                }
+                lastMessage = text;
             }
         }
 
@@ -99,13 +109,17 @@ namespace Amaze.Tests
             Assert(waitFor(() => Main.m_dataManager != null, 30), "program started");
             Data = Main.m_dataManager;
             Assert(waitForScreen(MainFSM.SCREENS.SCREEN_LOGIN, 60), "login screen");
+            record();
             login("demo", "bad");
             Assert(waitFor(() => message() != null, 30), "not-authenticated message");
+            record();
             pressMessageKey();
             login("demo", "demo");
             Assert(waitForScreen(MainFSM.SCREENS.SCREEN_TERMS_OF_USE, 60), "terms of use");
+            record();
             click(AmazeDictionary.get("TermsOfUseButton"));
             Assert(waitForScreen(MainFSM.SCREENS.SCREEN_REGIONAL_SETTINGS_FIRST_TIME, 30), "regional settings");
+            record();
             onUi(() =>
             {
                 ComboBox state = controls().OfType<ComboBox>().First();
