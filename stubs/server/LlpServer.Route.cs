@@ -100,9 +100,11 @@ namespace LlpStandIn
 
             Dictionary<string, string> texts = readDirectionTexts(t[19]);
             string head = "RSRO#1#" + t[2] + "#" + t[7] + "#";
+            // Category 0 with the error of directions.txt under that name.
+            Func<string, string> error = name => head + "0#" + enc(texts[name + ".description"]) + "#" + texts[name + ".major"] + "#" + texts[name + ".minor"] + "#";
             if (mode == 0 && int.Parse(ex.Account.Flags) % 100 % 2 == 0)
             {
-                return head + "0#" + enc(texts["notbt.description"]) + "#" + texts["notbt.major"] + "#" + texts["notbt.minor"] + "#";
+                return error("notbt");
             }
             Func<Stretch, bool> usable = s => !(s.Flags.Contains("foot") && !walking) && !(s.Flags.Contains("car") && walking)
                 && !(s.Flags.Contains("toll") && avoidTolls) && !(s.Flags.Contains("ferry") && !useFerries);
@@ -129,7 +131,7 @@ namespace LlpStandIn
             }
             if (path == null)
             {
-                return head + "0#" + enc(texts["noroute.description"]) + "#" + texts["noroute.major"] + "#" + texts["noroute.minor"] + "#";
+                return error("noroute");
             }
 
             List<int> points = new List<int> { source };

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze.engine;
@@ -245,8 +244,7 @@ namespace Amaze.Tests
                 LNMessageBox before = App.Main.msgBoxCurrent;
                 Assert.True(App.waitFor(() => App.Main.msgBoxCurrent is ExposedMessageBox && App.Main.msgBoxCurrent != before && App.Main.msgBoxCurrent.Visible, 20));
                 GeoItem selected = (GeoItem)App.Data.getLastSearchData().getResultList()[0];
-                App.onUi(() => typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(App.Main.CurrentScreenManager.screen.Menu.MenuItems[0].MenuItems[0], new object[] { EventArgs.Empty }));
+                FavoritesAndSmsTests.options();
                 App.menu(AmazeDictionary.get("TMap"));
                 Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MAP, 10));
                 Assert.Equal(selected.getCoordinate().East, App.Data.getMapCenter().East);
