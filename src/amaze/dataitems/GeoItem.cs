@@ -316,7 +316,7 @@ namespace com.renvavo.amaze.dataitems
 			// The nick, description and pin state are copied as well, so a copy looks and saves
 			// like its source.
 			m_favoriteNick = item.m_favoriteNick;
-			systemObjectDescription = item.systemObjectDescription;
+			setSystemObjectDescription(item.systemObjectDescription);
 			isPinned = item.isPinned;
 		}
 		
@@ -1103,7 +1103,7 @@ namespace com.renvavo.amaze.dataitems
 				this.fromLLP(llpTok, GeoItem.WITH_COORD, GeoItem.WITH_TYPE);
 
 				this.m_favoriteNick = llpTok.nextString();
-				systemObjectDescription = llpTok.nextString();
+				setSystemObjectDescription(llpTok.nextString());
 				// The trailing Coord always replaces any coord parsed by fromLLP.
 				coord = new Coord(llpTok);
 
