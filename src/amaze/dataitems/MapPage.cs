@@ -196,6 +196,8 @@ namespace com.renvavo.amaze.dataitems
 				llp.nextInt(); // Cross Y
 				llp.nextInt(); // Real address status
 				llp.nextInt(); // Real address X
+				llp.nextInt(); // Real address Y
+				llp.nextString(); // Credits
 				int pmmDataSize = llp.nextInt(); // Map bytes size
 				byte[] pmmData = llp.nextBytes(pmmDataSize); // Map data
 				m_center = center;
