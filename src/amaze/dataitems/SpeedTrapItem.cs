@@ -64,7 +64,12 @@ namespace com.renvavo.amaze.dataitems
 		/// Two traps are equal when both coordinate and azimuth match; any non-SpeedTrapItem
 		/// argument, or a null coord, returns false through the catch.
 		/// </summary>
-		public bool Equals(Object o)
+		public override int GetHashCode()
+		{
+			return azimuth;
+		}
+
+		public override bool Equals(Object o)
 		{
 			try	{
 				SpeedTrapItem other = (SpeedTrapItem)o;
