@@ -367,7 +367,7 @@ namespace com.renvavo.amaze.datatypes
 				
 				soundVolumeIndex	= token.nextInt();
 				screenLightMode		= token.nextInt();
-				msisdn			    = token.nextString();
+				token.nextString();			// Network Logo Type
 				token.nextString();
 				token.nextString();
 				displayRouteSettings = token.nextInt();
