@@ -131,7 +131,7 @@ namespace com.renvavo.amaze.engine
 		/// </summary>
 		public bool isExposed()
 		{
-			return startTime > 0;
+			return startTime != 0;
 		}
 
 		public void startExposing(long now)
