@@ -400,6 +400,11 @@ namespace com.renvavo.amaze.engine
 			catch(System.Exception ex)
 			{
 				errorCode[0] = Comm.COMM_ERROR_GET_RESPONSE_CODE_FAILED;
+				System.Net.WebException webException = ex as System.Net.WebException;
+				if(webException != null && webException.Response != null)
+				{
+					webException.Response.Close();
+				}
 				lastInnerComError = m_sErrorsStringWithId[errorCode[0]];
 				return null;
 			}
@@ -543,6 +548,10 @@ namespace com.renvavo.amaze.engine
 			catch(System.Net.WebException ex)
 			{
 				errorCode[0] = Comm.COMM_ERROR_GET_RESPONSE_CODE_FAILED;
+				if(ex.Response != null)
+				{
+					ex.Response.Close();
+				}
 				return null;
 			}
 			catch(System.Net.ProtocolViolationException ex)
