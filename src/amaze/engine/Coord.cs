@@ -432,24 +432,24 @@ namespace com.renvavo.amaze.engine
         public int azimuthTo(Coord otherCoord)
         {
             // 1. Calculate deltaX and deltaY.
-            int deltaX;
+            int deltaY;
             if (this.getNorthHalf() != otherCoord.getNorthHalf())
             {
                 if (this.getNorthHalf())
                 {
-                    deltaX = otherCoord.East - (this.m_east + 10000000);
+                    deltaY = otherCoord.North - (this.m_north + 10000000);
                 }
                 else
                 {
-                    deltaX = (otherCoord.East + 10000000) - this.m_east;
+                    deltaY = (otherCoord.North + 10000000) - this.m_north;
                 }
             }
             else
             {
-                deltaX = otherCoord.East - this.m_east;
+                deltaY = otherCoord.North - this.m_north;
             }
 
-            int deltaY = otherCoord.North - this.m_north;
+            int deltaX = otherCoord.East - this.m_east;
 
             double azimutTo;
 
@@ -484,10 +484,9 @@ namespace com.renvavo.amaze.engine
 
             // 3. Calculate azimuth.
             double x = deltaX / System.Math.Sqrt((double)deltaX * deltaX + (double)deltaY * deltaY);
-            double sqr = x * x;
 
-            // Arcsin decomposing to series.
-            azimutTo = x * (1.0 + (sqr * (1.0 / 6.0 + (3.0 / 40.0) * sqr)));
+            // Arcsin of the normalized east difference.
+            azimutTo = System.Math.Asin(x);
 
             // Adjust to angle in 3-d or 4-th quarters.
             if (deltaY < 0)
