@@ -151,12 +151,12 @@ namespace com.renvavo.amaze.engine
 				if (checkInHistory)
 				{
 					// find the last unpinned and remove it
-					int i = 0;
+					int i = geoItems.Count - 1;
 					GeoItem temp = null;
 					Boolean isFound = false;
-					// Despite the comment, the scan starts at index 0, which is the newest entry,
-					// and removes the first unpinned one found.
-					while (!isFound && i < geoItems.Count)
+					// The scan starts at the last index, which is the oldest entry, and removes
+					// the first unpinned one found.
+					while (!isFound && i >= 0)
 					{
 						temp = (GeoItem)geoItems[i];
 						if (!temp.isPinned)
@@ -166,7 +166,7 @@ namespace com.renvavo.amaze.engine
 						}
 						else
 						{
-							++i;
+							--i;
 						}
 					}
 					if (!isFound)
@@ -406,11 +406,11 @@ namespace com.renvavo.amaze.engine
                     i1++;
                 }
             }
-            // When the default state was removed, the last dropped key (an arbitrary one, as
+            // When the default state was removed, a remaining key (an arbitrary one, as
             // Hashtable order is unspecified) is written as the new default.
             if (stateHash.Count > 0 && !stateHash.ContainsKey(dataManager.userSettings.DefaultStateKey) && lastOneState != null)
             {
-                dataManager.userSettings.DefaultStateKey = lastOneState;
+                dataManager.userSettings.DefaultStateKey = getStateKey();
                 dataManager.userSettings.DefaultDisplayState = getDisplayStateByStateKey(dataManager.userSettings.DefaultStateKey);
             }
             // Capacity is reset to the current size plus 50 free slots and saved to settings.
@@ -508,16 +508,19 @@ namespace com.renvavo.amaze.engine
 					{
 						item.coord = new Coord(tokenizer);
 					}
-                    // The pattern and postcode pair only exists in data flagged by this setting,
-                    // and a missing state key here throws, ending the read.
+                    // The pattern and postcode pair only exists in data flagged by this setting;
+                    // a state key with no StateItem keeps the pair unapplied.
                     if (MainFSM.getInstance().m_dataManager.userSettings.isApplicationUpgradedAndFormatChanged())
 					{
 						pattern_id_from_pref = System.Byte.Parse(tokenizer.nextString());
 						isStateZip = (tokenizer.nextInt() == 1);
 						stateKey = item.getField(STATE);
 						stateItem = getStateItemByStateKey(stateKey);
-						stateItem.Pattern = pattern_id_from_pref;
-						stateItem.HasZip = isStateZip;
+						if (stateItem != null)
+						{
+							stateItem.Pattern = pattern_id_from_pref;
+							stateItem.HasZip = isStateZip;
+						}
 					}
 					item.isPinned = (tokenizer.nextInt() == 1);
 					geoItems.Add(item);
