@@ -649,6 +649,7 @@ namespace com.renvavo.amaze.engine
 				LLPError error = new LLPError(-1, -1, AmazeDictionary.get("RouteNotFound"));
 				ParsedResponse pr = new ParsedResponse((fDirectionArray == null ? (int)Response.RESPONSE_SET_UNFORMATTED_ROUTE : (int)Response.RESPONSE_SET_FORMATTED_ROUTE));
 				pr.SetParsedResponse(mapID, sessionID, totalNumOfInstructions, null, error);
+				retValCurrent[retValIndex] = pr;
 				return 0;
 				
 			}
