@@ -221,8 +221,8 @@ namespace com.renvavo.amaze.engine
 		}
 
 		/// <summary>
-		/// Returns the next token without moving the cursor. It always skips the byte at the
-		/// current index, so at index 0 it drops the first character.
+		/// Returns the next token without moving the cursor. Like nextString, it skips the byte at
+		/// the current index only when that byte is a '#'.
 		/// </summary>
 		public String peek()
 		{
@@ -230,9 +230,14 @@ namespace com.renvavo.amaze.engine
 			String retval = null;
 			if (nextDelimIndex > this.currentDelimeterIndex)
 			{
-				int valuesize = nextDelimIndex - (currentDelimeterIndex + 1);
+				int startIndex = currentDelimeterIndex;
+				if (buffer[currentDelimeterIndex] == '#')
+				{
+					startIndex = currentDelimeterIndex + 1;
+				}
+				int valuesize = nextDelimIndex - startIndex;
 				Encoding ec = Encoding.ASCII;
-				retval = ec.GetString(buffer, currentDelimeterIndex + 1, valuesize);
+				retval = ec.GetString(buffer, startIndex, valuesize);
 			}
 			else
 			{
