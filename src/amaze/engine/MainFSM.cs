@@ -1021,7 +1021,7 @@ namespace com.renvavo.amaze.engine
                                 toSearch = false;
                             }
                         }
-                    } while (!toSearch || currentScreenId == result);
+                    } while (ScreenStack.Count > 0 && (!toSearch || currentScreenId == result));
                 }
                 else
                 {
