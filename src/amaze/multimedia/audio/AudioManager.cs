@@ -80,6 +80,7 @@ namespace com.renvavo.amaze.multimedia.audio
 				if (disposing)
 				{
 					// Dispose managed resources.
+					stop();
 					Stop();
 					disposed = true;
 				}
