@@ -345,6 +345,11 @@ namespace com.renvavo.amaze.screens
                         selectedControlIndex);
                 }
             }
+            else
+            {
+                // Controls outside the six boxes are not checked.
+                dblValue = 0;
+            }
 
             // Menu handlers compare this against ILLEGAL_LAT_LON_VALUE to decide whether to
             // continue.
