@@ -27,6 +27,7 @@ namespace com.renvavo.amaze.screens
 
         private int iLabelIndex;
         private bool showAdvertisement;
+        private bool continueMenuShown;
 
         public HelpRouteScreenManager(MainFSM f, MainFSM.SCREENS currentScreenManagerId) : base(f, currentScreenManagerId) {}
 
@@ -96,6 +97,20 @@ namespace com.renvavo.amaze.screens
             menuItemMenu.Click += new System.EventHandler(menuItemCont_Click);
             
             mainMenu1.MenuItems.Add(menuItemMenu);
+            continueMenuShown = true;
+        }
+
+        private void setMenuBasic()
+        {
+            if (screen.InvokeRequired)
+            {
+                screen.Invoke(new SetMenuContinueCallback(setMenuBasic));
+                return;
+            }
+            if (!continueMenuShown) return;
+            continueMenuShown = false;
+            mainMenu1 = null;
+            BuildBasicMenu();
         }
 
         public void menuItemCont_Click(object sender, System.EventArgs e)
@@ -125,9 +140,10 @@ namespace com.renvavo.amaze.screens
                 Point point = new Point(LNScreen.StandardXRowStart, LNScreen.StandardControlVerticalSpacing);
                 
                 iLabelIndex = screen.addLabel(message, point, LNScreen.ControlSizeType.Maximize_X, containerIndex);
-                // Only the disclaimer variant swaps in the Continue key. The error variant keeps
+                // Only the disclaimer variant swaps in the Continue key. The error variant has
                 // Menu and Back.
                 if (screenManagerId == MainFSM.SCREENS.SCREEN_HELP_ROUTE_DISCLAIMER) setMenuContinue();
+                else setMenuBasic();
             }
             else
             {
