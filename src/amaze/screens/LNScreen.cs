@@ -27,10 +27,11 @@ namespace com.renvavo.amaze.screens
     public static ArrayList messageQueue = null;
 
     /// <summary>
-    /// Overwritten on every getMeasureGraph call, so it only ever holds the most recent measuring
+    /// Created by the first getMeasureGraph call and reused by later calls as the measuring
     /// surface.
     /// </summary>
     public Graphics measureGraphics;
+    private Bitmap measureBitmap;
     public const float MENU_ITEM_PADDING_PERCENT = 1.2f;
     
     /// <summary>
@@ -1593,13 +1594,17 @@ namespace com.renvavo.amaze.screens
       return o_textArr.Count * o_lineHeight;
     }
     /// <summary>
-    /// Each call makes a new 25x25 bitmap and a Graphics for it, used only to measure text.
+    /// The first call makes a 25x25 bitmap and a Graphics for it, used only to measure text; later
+    /// calls reuse them.
     /// </summary>
     public Graphics getMeasureGraph()
     {
-      Bitmap bitmap = new Bitmap(25, 25);
-      Image forDraw = bitmap;
-      measureGraphics = Graphics.FromImage(forDraw);
+      if (measureGraphics == null)
+      {
+        measureBitmap = new Bitmap(25, 25);
+        Image forDraw = measureBitmap;
+        measureGraphics = Graphics.FromImage(forDraw);
+      }
       return measureGraphics;
     }
 
@@ -1626,7 +1631,7 @@ namespace com.renvavo.amaze.screens
       // Keeps only the first wrapped line that fits the width; the rest of the text is dropped.
       if (forceSingleLine)
       {
-        ArrayList tmpArr = StringUtils.tokenizeStringByWidth(this.CreateGraphics(), Name, sizePoint.Width, this.Font);
+        ArrayList tmpArr = StringUtils.tokenizeStringByWidth(getMeasureGraph(), Name, sizePoint.Width, this.Font);
         Name = (string)tmpArr[0];
       }
 
@@ -2455,6 +2460,16 @@ namespace com.renvavo.amaze.screens
       if (disposing && (components != null))
       {
         components.Dispose();
+      }
+      if (disposing && measureGraphics != null)
+      {
+        measureGraphics.Dispose();
+        measureGraphics = null;
+      }
+      if (disposing && measureBitmap != null)
+      {
+        measureBitmap.Dispose();
+        measureBitmap = null;
       }
       base.Dispose(disposing);
     }
