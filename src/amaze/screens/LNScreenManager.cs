@@ -420,7 +420,7 @@ namespace com.renvavo.amaze.screens
                     comboData = data;
                 }
 
-                if (toSortDataByStrings)
+                if (toSortDataByStrings && comboData != null)
                 {
                     comboData.sortDataVectorByStrings();
                 }
@@ -435,6 +435,10 @@ namespace com.renvavo.amaze.screens
 
                 if (additionalItem != null)
                 {
+                    if (comboData == null)
+                    {
+                        comboData = new AmazeDataObject();
+                    }
                     comboData.insert(additionalItem, 0);
                     if (setAdditionalItemAsSelected)
                     {
@@ -570,7 +574,7 @@ namespace com.renvavo.amaze.screens
                     comboData = data;
                 }
 
-                if (toSortDataByStrings)
+                if (toSortDataByStrings && comboData != null)
                 {
                     comboData.sortDataVectorByStrings();
                 }
@@ -584,6 +588,10 @@ namespace com.renvavo.amaze.screens
                 }
                 if (additionalItem != null)
                 {
+                    if (comboData == null)
+                    {
+                        comboData = new AmazeDataObject();
+                    }
                     comboData.insert(additionalItem, 0);
                     if (setAdditionalItemAsSelected)
                     {
