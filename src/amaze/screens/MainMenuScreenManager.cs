@@ -51,11 +51,12 @@ namespace com.renvavo.amaze.screens
         private int ibSpacingHorizontal = -1;
 
 		/// <summary>
-		/// Up and down both swap rows within the same column. Tab order is 0 1 / 2 3, so Up from 1
-		/// goes to 3 and Down from 0 goes to 1, wrapping between the two rows.
+		/// Up and down both swap rows within the same column. Tab order is 0 1 / 2 3. Each entry is
+		/// the button next to the target, since selection moves on from it; so Up from 1 starts at 0
+		/// and Down from 0 starts at 1, wrapping between the two rows.
 		/// </summary>
-		public int[] buttonUpTabIndices2x2 = { 0, 3, 1, 2 };
-		public int[] buttonDownTabIndices2x2 = { 1, 2, 0, 3 };
+		public int[] buttonUpTabIndices2x2 = { 3, 0, 1, 2 };
+		public int[] buttonDownTabIndices2x2 = { 1, 2, 3, 0 };
 
 		public MainMenuScreenManager(MainFSM f, MainFSM.SCREENS currentScreenManagerId) : base(f, currentScreenManagerId)
 		{
