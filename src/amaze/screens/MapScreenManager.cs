@@ -1859,9 +1859,8 @@ namespace com.renvavo.amaze.screens
 					if (size.Width > rect.Width)
 					{
                         ArrayList strAL = ShortcutMenuItem.paragraphString(g, fullName, rect, screen.Font);
-                        // At least two lines are drawn. If paragraphString returns fewer than two,
-                        // strAL[1] throws.
-                        int max = Math.Max(strAL.Count, 2);
+                        // At most two lines are drawn, as the banner holds two rows of text.
+                        int max = Math.Min(strAL.Count, 2);
                         for (int i = 0; i < max; i++)
                         {
                             string str = (string)strAL[i];
@@ -2438,9 +2437,9 @@ namespace com.renvavo.amaze.screens
 										int from = dm.getFrom();
 										int to = dm.getTo();
 										int totalNum = results != null ? results.Length : 0;
-										// This throws when there are no results, because totalNum
-										// is then 0.
-										int numPage = cnt / totalNum;
+										// With no results totalNum is 0 and the page is taken
+										// as 0.
+										int numPage = totalNum > 0 ? cnt / totalNum : 0;
 
 										if ((totalNum > 0) && (cnt >= from) && (cnt < (to + 1)))
 										{
@@ -2652,7 +2651,7 @@ namespace com.renvavo.amaze.screens
 						int from = dm.getFrom();
 						int to = dm.getTo();
 						int totalNum = results != null ? results.Length : 0;
-						int numPage = cntPin / totalNum;
+						int numPage = totalNum > 0 ? cntPin / totalNum : 0;
 						int localIndex = -1;
 						bool pCoordValid = true;
 
