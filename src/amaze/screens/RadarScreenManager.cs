@@ -377,7 +377,10 @@ namespace com.renvavo.amaze.screens
                     // Traps are painted onto the container's current background, which is the
                     // fresh clone made in UpdateNotify, so earlier trap marks do not stay on
                     // screen.
-                    this.speedTrapItemOnRadarScreen[i].paintItemContent(Graphics.FromImage(this.mileStoneContainer.getBkImage()));
+                    using (Graphics trapGraphics = Graphics.FromImage(this.mileStoneContainer.getBkImage()))
+                    {
+                        this.speedTrapItemOnRadarScreen[i].paintItemContent(trapGraphics);
+                    }
                 }
 
                 // Painting items report their distance through updateDistanceToNearestTrapValue,
