@@ -702,7 +702,14 @@ namespace com.renvavo.amaze.screens
             {
                 setDefaultOptions();
                 screen.SetEnabledControl(this.buttonConfirmIndex, this.buttonConfirmEnabled, this.containerIndex);
-                screen.setMessage(AmazeDictionary.get("MsgLoadOk"), 1, null, new AmazeDataObject(AmazeDictionary.get("BOk"), 0), this.screenManagerId);
+                if (buttonSaveChangesPressed)
+                {
+                    miniItemAction(dataManager.IsLangWasChange());
+                }
+                else
+                {
+                    screen.setMessage(AmazeDictionary.get("MsgLoadOk"), 1, null, new AmazeDataObject(AmazeDictionary.get("BOk"), 0), this.screenManagerId);
+                }
             }
         }
 
