@@ -382,6 +382,8 @@ namespace com.renvavo.amaze.screens
             this.screen.SuspendLayout();
             Point startPoint = new Point(0, this.screen.StartPointYTitleByClient + 3);
             this.screen.clearControls(false);
+            for (int i = 0; i < fieldIndex.Length; i++)
+                this.fieldIndex[i] = -1;
             this.menuItemMenu.Enabled =  true;
 					
             this.isFuzzy = false;
