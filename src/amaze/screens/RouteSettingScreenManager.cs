@@ -277,6 +277,7 @@ namespace com.renvavo.amaze.screens
             iTollFree = us.TollFree;
             iUseFerries = us.UseFerries;
             iDisplayRouteSettings = us.DisplayRouteSettings;
+            iUseRestrictedArea = us.RestrictedAreaUse;
             iAutomaticNightMode = us.IsAutomaticNightMode ? 1 : 0;
             
             if (isRtti)
@@ -334,6 +335,7 @@ namespace com.renvavo.amaze.screens
             screen.UpdateCheckBox(this.iTollRoadCheckIdx, (iTollFree == 0),containerIndex);
             screen.UpdateCheckBox(this.iFerryCheckIdx, (iUseFerries == 1),containerIndex);
             screen.UpdateCheckBox(this.iRouteSettingsCheckIdx, (iDisplayRouteSettings == 1),containerIndex);
+            screen.UpdateCheckBox(this.iRestrictedAreaCheckIdx, (iUseRestrictedArea == 1),containerIndex);
             screen.UpdateCheckBox(this.iAutomaticNightModeCheckIdx, (iAutomaticNightMode == 1),containerIndex);
             if ((screenManagerId == MainFSM.SCREENS.SCREEN_ROUTE_SETTINGS_BEFORE_NAV) || (screenManagerId == MainFSM.SCREENS.SCREEN_ROUTE_SETTINGS_BEFORE_CALC))
             {
