@@ -197,8 +197,8 @@ namespace com.renvavo.amaze.screens
 		}
 
 		/// <summary>
-		/// Maps a control index to the matching row's handler; the sales row has no branch here,
-		/// and an index that matches no row just falls through.
+		/// Maps a control index to the matching row's handler; an index that matches no row just
+		/// falls through.
 		/// </summary>
 		public override int itemAction( int indexControl )
 		{
@@ -218,6 +218,8 @@ namespace com.renvavo.amaze.screens
 				ButtonDrivingDirections_Click(null,null);
 			else if ( indexControl == searchCoordinateIndex)
 				ButtonSearchCoordinate_Click(null,null);
+			else if ( indexControl == salesCouponsIndex)
+				ButtonSalesAndCoupons_Click(null,null);
 
 			// The index goes back unchanged whether or not a row matched.
 			return indexControl; 
