@@ -371,10 +371,11 @@ namespace com.renvavo.amaze.screens
 			}
 			
 			if(fieldIndex[FIELD_PHONE] != -1){
-				// The text in the phone box is normalised by StringUtils.fixNumber with 3. An
-				// empty result blocks the search and shows the invalid-phone message.
-				string temp = StringUtils.fixNumber(tempGeoItem.getField(FIELD_ZIP), 3);
-				if(String.IsNullOrEmpty(temp)){
+				// The text in the phone box is normalised by StringUtils.fixNumber with 3. When the
+				// box is not empty, an empty result blocks the search and shows the invalid-phone message.
+				string phoneText = getStringFromItemContent(screen.getItemContent(fieldIndex[FIELD_PHONE], containerIndex));
+				string temp = StringUtils.fixNumber(phoneText, 3);
+				if(!StringUtils.isEmpty(phoneText) && String.IsNullOrEmpty(temp)){
 					screen.setMessage(AmazeDictionary.get("MessagePhoneNumberIsNotValidate"), 0, null, 
 						new AmazeDataObject(AmazeDictionary.get("CommandOk"), 0), screenManagerId);
 					return;
@@ -1385,7 +1386,7 @@ namespace com.renvavo.amaze.screens
 	 * @return merging result
 	 */
 		private AmazeDataObject mergeServerCategoriesWithClientCategories(AmazeDataObject serverCategories, AmazeDataObject clientCategories) {
-			int clientCategoriesLenght = clientCategories.Length();
+			int clientCategoriesLenght = clientCategories == null ? 0 : clientCategories.Length();
 			int serverCategoriesLenght = serverCategories.Length();
 			AmazeDataObject margerResult = new AmazeDataObject();
 			bool newRecord;
