@@ -520,8 +520,7 @@ namespace com.renvavo.amaze.tbt
 
 		public static void createJunction(Graphics g, int w, int h, NodeTopology node)
 		{
-			// Large nodes are skipped on images under 40 px. Note that node is dereferenced below
-			// even when null.
+			// Large nodes are skipped on images under 40 px. A null node draws nothing.
 			if (node != null && node.getEdges() != null && node.getEdges().Length > MAXIMUM_NUM_OF_EDGES_FOR_COMPLEX_JUNCTIONS)
 			{
 				if (w < MINIMUM_IMAGE_SIZE_FOR_COMPLEX_NODES || h < MINIMUM_IMAGE_SIZE_FOR_COMPLEX_NODES)
@@ -530,7 +529,7 @@ namespace com.renvavo.amaze.tbt
 				}
 			}
 
-			if (node.getTotalExits() == 0 || node.getExitNum() == 0)
+			if (node == null || node.getTotalExits() == 0 || node.getExitNum() == 0)
 			{
 				return;
 			}
@@ -904,7 +903,7 @@ namespace com.renvavo.amaze.tbt
 				}
 			}
 
-			if (node.getTotalExits() == 0 || node.getExitNum() == 0)
+			if (node == null || node.getTotalExits() == 0 || node.getExitNum() == 0)
 			{
 				return;
 			}
@@ -1093,7 +1092,7 @@ namespace com.renvavo.amaze.tbt
 			list.AddRange(drawArc(g, baseX, baseY, OrientationAR, OrientationBR, arrowClosingStripeI, cl, 1));
 
 			int tmpl = list.Count - backTmp - 1;
-			list.Reverse(backTmp, tmpl);
+			list.Reverse(backTmp + 1, tmpl);
 
 			int forwardTmp = list.Count - 1;
 
