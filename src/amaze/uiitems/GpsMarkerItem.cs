@@ -133,10 +133,10 @@ namespace com.renvavo.amaze.uiitems
 
 			Image img;
 			bool drawImage;
-			// The 3D icon is chosen in 3D mode, but drawImage only checks the 2D icon.
+			// The 3D icon is chosen in 3D mode, and drawImage checks the chosen icon.
 			img = (map.isIn3DMode()) ? src3dIconImage : srcIconImage;
 			drawImage = 
-				(srcIconImage != null);
+				(img != null);
 
 			double azim = 0;
 			azim = dataManager.getGpsAzimuth();
@@ -145,7 +145,6 @@ namespace com.renvavo.amaze.uiitems
 			// result from rotation falls back to the vector arrow.
 			if (!map.getRotateEnable() && (azim != 0))
 			{
-				drawImage = true;
 				if (drawImage)
 				{
 					img = GUtils.rotateIconImage(azim, img);
