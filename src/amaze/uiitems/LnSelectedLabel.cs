@@ -223,9 +223,9 @@ namespace com.renvavo.amaze.uiitems
 
 		protected override void OnLostFocus(System.EventArgs e)
 		{
-			// Non-selectable labels never changed colours on focus, so there is nothing to
-			// restore.
-			if (this.canBeSelected == false)
+			// Plain labels (no data item, not selectable) never changed colours on focus, so
+			// there is nothing to restore.
+			if (this.dataItem == null && this.canBeSelected == false)
 				return;
 
 			if (transparencyStatusForRestoreAfterSelection!=TransparencyStatus.UNDEFINED)
