@@ -188,6 +188,7 @@ namespace com.renvavo.amaze.uiitems
             bool success = this.map.paint(bufferG, 0, 0);
             if (!success && !noReturn)
             {
+                bufferG.Dispose();
                 return; // we don't have the last official and no temp map. no need to paint!
             }
 
@@ -257,7 +258,6 @@ namespace com.renvavo.amaze.uiitems
             if (!ShortcutMenuItem.getInstance().Open)
             {
                 Image shortcutBtnImage = ShortcutMenuItem.getInstance().getShortcutMenuButton();
-                ImageAttributes imgAttr = new ImageAttributes();
                 if (shortcutBtnImage != null)
                 {
                     //transparency key
@@ -272,6 +272,7 @@ namespace com.renvavo.amaze.uiitems
                     0, 0,
                     shortcutBtnImage.Width, shortcutBtnImage.Height,
                     GraphicsUnit.Pixel, imgAttr2);
+                    imgAttr2.Dispose();
                 }
             }
             else
@@ -281,19 +282,23 @@ namespace com.renvavo.amaze.uiitems
             // The buffer is drawn shifted up by yOffSet, so the top yOffSet rows of the map fall
             // outside the target graphics.
             graph.DrawImage(this.mapBuffer, 0, -yOffSet);
+            bufferG.Dispose();
             lastPaintTime = Environment.TickCount - start;
         }
 
         private void drawCredits(Graphics bufferG, String credits)
         {
-            // A new Font and SolidBrush are created on every call.
+            // A new Font and SolidBrush are created and disposed on every call.
             Font mapCreditsFont = new Font(this.Font.Name, this.Font.Size, FontStyle.Regular);
             SizeF creditsStringSize = bufferG.MeasureString(credits, mapCreditsFont);
             // Anchors the text to the bottom-right corner. Text wider than the client area starts
             // at a negative x and is clipped on the left.
-            bufferG.DrawString(credits, mapCreditsFont, new SolidBrush(Theme.MAP_ITEM_CREDITS_TEXT_COLOR),
+            SolidBrush creditsBrush = new SolidBrush(Theme.MAP_ITEM_CREDITS_TEXT_COLOR);
+            bufferG.DrawString(credits, mapCreditsFont, creditsBrush,
                 this.ClientSize.Width - creditsStringSize.Width,
                           this.ClientSize.Height - creditsStringSize.Height);
+            creditsBrush.Dispose();
+            mapCreditsFont.Dispose();
         }
         /// <summary>
         /// if 'cross' is on. the cross is drawn at the floating cursor position.
