@@ -245,7 +245,7 @@ namespace com.renvavo.amaze.uiitems
                 unitInWholeWords = (int)temp;
 
                 // At 4500 feet and above the distance is shown in miles, rounded to the nearest
-                // whole mile of 5280 feet by adding half a mile first.
+                // whole mile of 5280 feet by adding half a mile first, then to one significant digit.
                 if (unitInWholeWords < TWO_KILOMETERS_IN_FEET)
                 {
                     unitInWholeWords = round(unitInWholeWords);
@@ -254,7 +254,7 @@ namespace com.renvavo.amaze.uiitems
                 else
                 {
                     moreThanAThousand = true;
-                    unitInWholeWords = ((unitInWholeWords + 2640) / 5280) * 5280;
+                    unitInWholeWords = round((unitInWholeWords + 2640) / 5280) * 5280;
                 }
 
                 // Feet are converted back to metres to turn the rounded distance into a bar length
