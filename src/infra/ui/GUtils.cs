@@ -75,7 +75,7 @@ namespace com.renvavo.infra.ui
             SolidBrush insideBrush = new SolidBrush(colorBody);
 
             //Draw bottom
-            g.FillRectangle(insideBrush, x, y + cornerRadius + (height / 12), width, height - cornerRadius);
+            g.FillRectangle(insideBrush, x, y + cornerRadius + (height / 12), width, height - 2 * cornerRadius - (height / 12));
 
             //Clean resources
             blackBrush.Dispose();
