@@ -163,6 +163,7 @@ namespace com.renvavo.infra.ui
 
             pressed = false;
             this.Invalidate();
+            base.OnKeyPress(e);
 	    }
         #endregion
         #region Components Methods
