@@ -231,6 +231,27 @@ namespace com.renvavo.infra.ui
                 if (border == true)
                 {
                     Pen borderPen;
+                    if (!this.Enabled)
+                    {
+                        this.leftBorderColor = this.leftBorderColorDisabled;
+                        this.topBorderColor = this.topBorderColorDisabled;
+                        this.rightBorderColor = this.rightBorderColorDisabled;
+                        this.bottomBorderColor = this.bottomBorderColorDisabled;
+                    }
+                    else if (this.Focused)
+                    {
+                        this.leftBorderColor = this.leftBorderColorSelected;
+                        this.topBorderColor = this.topBorderColorSelected;
+                        this.rightBorderColor = this.rightBorderColorSelected;
+                        this.bottomBorderColor = this.bottomBorderColorSelected;
+                    }
+                    else
+                    {
+                        this.leftBorderColor = this.leftBorderColorUnSelected;
+                        this.topBorderColor = this.topBorderColorUnSelected;
+                        this.rightBorderColor = this.rightBorderColorUnSelected;
+                        this.bottomBorderColor = this.bottomBorderColorUnSelected;
+                    }
                     Rectangle borderRectangle = new Rectangle(0, 0, this.ClientSize.Width, this.ClientSize.Height);
                     //Adjusting the rectangle dimensions by removing one pixel from the width and another one from the heigth 
                     borderRectangle.Width = borderRectangle.Width - 1;
