@@ -132,7 +132,7 @@ namespace com.renvavo.infra.ui
 			StGraphics = Graphics.FromImage(StBitmap);
 			// Cuts out the part of the full-screen image that lies under this control, so the
 			// container blends with the screen behind it.
-			StGraphics.DrawImage(backgroundImage, 0, 0, new Rectangle(this.Location.X, this.Location.Y, this.Size.Width, this.Size.Height), GraphicsUnit.World);
+			StGraphics.DrawImage(backgroundImage, 0, 0, new Rectangle(this.Location.X, this.Location.Y, this.Size.Width, this.Size.Height), GraphicsUnit.Pixel);
 			this.BackGroundImage = StBitmap;
 		}
 		/// <summary>
