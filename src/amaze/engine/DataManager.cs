@@ -534,7 +534,7 @@ namespace com.renvavo.amaze.engine
             }
             playCodeGpsReceptionError();
             checkComm(currentTimeInMillis);
-            if (rttiZeroTime > 0 && (!isNavigationInDemoMode()) && (!isTbtPaused()) && userSettings.RouteType == Consts.ROUTE_TYPE_REAL_TIME_TRAFFIC)
+            if (rttiZeroTime != 0 && (!isNavigationInDemoMode()) && (!isTbtPaused()) && userSettings.RouteType == Consts.ROUTE_TYPE_REAL_TIME_TRAFFIC)
             {
                 long routeRefreshInterval = userSettings.RefreshRttiIx * 60 * 1000;
                 if (routeRefreshInterval > 0 && currentTimeInMillis - rttiZeroTime > routeRefreshInterval && getNavigationRemainingTimeToDestination() > 900)
