@@ -212,6 +212,10 @@ namespace com.renvavo.amaze.screens
 
             // Clear all screen controls
             screen.clearControls(false);
+            for (int i = 0; i < fieldIndex.Length; i++)
+            {
+                fieldIndex[i] = -1;
+            }
 
             this.menuItemMenu.Enabled = true;
             this.containerIndex = -1;
