@@ -78,6 +78,9 @@ namespace Amaze.Tests
             App.click(AmazeDictionary.get("LstNxt"));
             Assert.True(App.waitFor(() => App.Data.getLastSearchData().getPage() == 2 && App.Data.getLastSearchData().getResultList().Length == streets - 10, 20));
             Assert.True(App.waitFor(() => App.controls().Any(c => c.Text == AmazeDictionary.get("LstPrv")), 20));
+            // Back on the first page, which has no Previous button, the first row is selected.
+            App.click(AmazeDictionary.get("LstPrv"));
+            Assert.True(App.waitFor(() => App.Data.getLastSearchData().getPage() == 1 && App.Data.SelectedResultIndex == 0, 20));
         }
 
         [Fact]

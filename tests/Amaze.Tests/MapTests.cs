@@ -362,6 +362,16 @@ namespace Amaze.Tests
             App.click(AmazeDictionary.get("JumpToMap"));
             reach(MainFSM.SCREENS.SCREEN_MAP);
             assertAt(expected, map.getMapCenter());
+
+            // The menu's Jump to map works while the Jump to map button has the focus.
+            App.onUi(() => App.Main.switchScreen(MainFSM.SCREENS.SCREEN_MENU_SEARCH));
+            reach(MainFSM.SCREENS.SCREEN_MENU_SEARCH);
+            App.click(AmazeDictionary.get("MSelectCoord"));
+            reachCoordinates();
+            type(new[] { "52", "31", "0", "13", "24", "0" });
+            App.onUi(() => App.controls().Single(c => c.Text == AmazeDictionary.get("JumpToMap")).Focus());
+            App.menu(AmazeDictionary.get("JumpToMap"));
+            reach(MainFSM.SCREENS.SCREEN_MAP);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using com.renvavo.amaze.dataitems;
 using com.renvavo.amaze.engine;
@@ -184,6 +185,16 @@ namespace Amaze.Tests
                     .OrderBy(a => a[13].Split(';').Min(b => distance(at, b.Split(' ')[0], b.Split(' ')[1]))).Select(a => a[0]).ToArray();
                 Assert.Equal(expected, ads.getAdvertisements().Select(a => a.getField(Advertisement.ADV_GEO_OBJECT_ID)));
 
+                // Enter on the search menu's sales row opens the sales.
+                App.onUi(() => App.Main.switchScreen(MainFSM.SCREENS.SCREEN_MENU_SEARCH));
+                Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MENU_SEARCH, 10));
+                App.onUi(() =>
+                {
+                    App.controls().OfType<LnSelectedLabel>().First(l => l.Text == AmazeDictionary.get("MSales")).Focus();
+                    typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(App.Main.CurrentScreenManager.screen, new object[] { new KeyPressEventArgs('\r') });
+                });
+                Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_SALES_AND_BENEFITS, 10));
                 App.onUi(() => App.Main.switchScreen(MainFSM.SCREENS.SCREEN_SALES_AND_BENEFITS));
                 Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_SALES_AND_BENEFITS, 10));
                 App.onUi(() => App.Main.CurrentScreenManager.setFocus());

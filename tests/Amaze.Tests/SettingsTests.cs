@@ -41,6 +41,12 @@ namespace Amaze.Tests
         /// </summary>
         private static void applyRegional(params string[] items)
         {
+            chooseRegional(items);
+            App.click(AmazeDictionary.get("BApply"));
+        }
+
+        private static void chooseRegional(params string[] items)
+        {
             App.onUi(() => App.Main.switchScreen(MainFSM.SCREENS.SCREEN_REGIONAL_SETTINGS));
             Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_REGIONAL_SETTINGS, 30));
             App.onUi(() =>
@@ -55,7 +61,6 @@ namespace Amaze.Tests
                     }
                 }
             });
-            App.click(AmazeDictionary.get("BApply"));
         }
 
         /// <summary>
@@ -120,6 +125,27 @@ namespace Amaze.Tests
                 settle();
                 applyRegional("Berlin, Germany", null, null, AmazeDictionary.get("Metric"));
                 App.waitFor(() => stored().DefaultStateKey == "BE" && stored().MeasurmentMethod == 0, 30);
+                settle();
+            }
+        }
+
+        [Fact]
+        public void UnitsAloneSavedFromBacksQuestionLeaveTheScreen()
+        {
+            try
+            {
+                chooseRegional(null, null, null, AmazeDictionary.get("Imperial"));
+                App.menu(AmazeDictionary.get("BBack"));
+                Assert.True(App.waitFor(() => App.message() == AmazeDictionary.get("MsgSaveChanges"), 10), App.message());
+                App.pressMessageKey(AmazeDictionary.get("BYes"));
+                Assert.True(App.waitFor(() => App.Main.CurrentScreenManager.getScreenManagerId() != MainFSM.SCREENS.SCREEN_REGIONAL_SETTINGS, 10), App.message());
+                Assert.Equal(1, stored().MeasurmentMethod);
+            }
+            finally
+            {
+                settle();
+                applyRegional(null, null, null, AmazeDictionary.get("Metric"));
+                App.waitFor(() => stored().MeasurmentMethod == 0, 30);
                 settle();
             }
         }

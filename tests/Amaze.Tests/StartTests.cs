@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using com.renvavo.amaze.engine;
+using com.renvavo.amaze.screens;
 using com.renvavo.amaze.storage;
 using com.renvavo.infra.lntimer;
 using Xunit;
@@ -44,6 +46,39 @@ namespace Amaze.Tests
             LNTimer.getInstance().removeTask(second);
             second.initAppFromFileSystem();
             Assert.Equal(MainFSM.SCREENS.SCREEN_MAIN_MENU, second.checkLoadingSequenceDone());
+        }
+
+        [Fact]
+        public void TheMainMenusArrowsKeepTheColumnAndBackWithNothingBeforeItStaysThere()
+        {
+            App.onUi(() => App.Main.switchScreen(MainFSM.SCREENS.SCREEN_MAIN_MENU));
+            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MAIN_MENU, 30));
+            App.dismissMessages();
+            MainMenuScreenManager menu = (MainMenuScreenManager)App.Main.CurrentScreenManager;
+            Control focused = null;
+            App.onUi(() =>
+            {
+                menu.SearchButton.Focus();
+                menu.handleKeyDown(menu.screen, new KeyEventArgs(Keys.Up));
+                focused = menu.FavButton.Focused ? menu.FavButton : null;
+                menu.handleKeyDown(menu.screen, new KeyEventArgs(Keys.Down));
+            });
+            Assert.Same(menu.FavButton, focused);
+            App.onUi(() => Assert.True(menu.SearchButton.Focused));
+
+            // A later start goes from the opening screen straight to the main menu; Back there (an
+            // ad's Back key) leaves the main menu shown and the program answering.
+            App.onUi(() =>
+            {
+                App.Main.ScreenStack.Clear();
+                App.Main.ScreenStack.Push(MainFSM.SCREENS.SCREEN_OPENING);
+                App.Main.ScreenStack.Push(MainFSM.SCREENS.SCREEN_MAIN_MENU);
+            });
+            bool answered = false;
+            App.Main.BeginInvoke(new MethodInvoker(() => App.Main.CurrentScreenManager.screen.BackToPrevScreen()));
+            App.Main.BeginInvoke(new MethodInvoker(() => answered = true));
+            Assert.True(App.waitFor(() => answered, 10));
+            Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MAIN_MENU, 10));
         }
     }
 }
