@@ -875,7 +875,7 @@ namespace com.renvavo.amaze.screens
 		public void calculatingNewRoute()
 		{
 			dataManager.removePin(PinnedItem.Type.START_ROUTE_FLAG);
-			dataManager.pinItemList.Add(new PinnedItem(300, dataManager.sourceGeoItem.coord, PinnedItem.Type.START_ROUTE_FLAG, 0));
+			dataManager.pinItemList.Add(new PinnedItem(Consts.START_FLAG, dataManager.sourceGeoItem.coord, PinnedItem.Type.START_ROUTE_FLAG, 0));
 			screen.setMessage(AmazeDictionary.get("CalcNewRoute"), 1, 2, screenManagerId, false);
 		}
 
@@ -1247,14 +1247,13 @@ namespace com.renvavo.amaze.screens
 		protected override void menuItemSrcPoint_Click(System.Object sender, System.EventArgs e)
 		{
 			dataManager.sourceGeoItem = getSelectedGeoItem(Consts.whatSelectedItem.SOURCE);
-			// 300 and 301 are the start and end flags, see addRoutePin.
-			addRoutePin(300);
+			addRoutePin(Consts.START_FLAG);
 		}
 
 		protected override void menuItemDstPoint_Click(System.Object sender, System.EventArgs e)
 		{
 			dataManager.destGeoItem = getSelectedGeoItem(Consts.whatSelectedItem.DESTINATION);
-			addRoutePin(301);
+			addRoutePin(Consts.END_FLAG);
 			screen.switchToNextScreen(MainFSM.SCREENS.SCREEN_ROUTE);
 		}
 
@@ -1389,14 +1388,14 @@ namespace com.renvavo.amaze.screens
 		}
 
 		/// <summary>
-		/// flag 300 places the start flag at the source and 301 the end flag at the destination.
+		/// START_FLAG places the start flag at the source and END_FLAG the end flag at the destination.
 		/// Any existing flag of that kind is replaced.
 		/// </summary>
 		public void addRoutePin(int flag)
 		{
 			Coord coord = null;
 			Point point;
-			if (flag == 300 && dataManager.sourceGeoItem != null)
+			if (flag == Consts.START_FLAG && dataManager.sourceGeoItem != null)
 			{
 				if ((coord = dataManager.sourceGeoItem.getCoordinate()) != null)
 				{
@@ -1408,12 +1407,12 @@ namespace com.renvavo.amaze.screens
 						point.Y = -1;
 					}
 					dataManager.removePin(PinnedItem.Type.START_ROUTE_FLAG);
-					dataManager.pinItemList.Add(new PinnedItem(300, coord, PinnedItem.Type.START_ROUTE_FLAG, 0));
+					dataManager.pinItemList.Add(new PinnedItem(Consts.START_FLAG, coord, PinnedItem.Type.START_ROUTE_FLAG, 0));
 					mapItem.PaintMapItem();
 					return;
 				}
 			}
-			if (flag == 301 && dataManager.destGeoItem != null && (coord = dataManager.destGeoItem.getCoordinate()) != null)
+			if (flag == Consts.END_FLAG && dataManager.destGeoItem != null && (coord = dataManager.destGeoItem.getCoordinate()) != null)
 			{
 				Point pointDst = dataManager.getMap().coordToScreen(coord);
 				if (!screen.ClientRectangle.Contains(pointDst))
@@ -1422,7 +1421,7 @@ namespace com.renvavo.amaze.screens
 					pointDst.Y = -1;
 				}
 				dataManager.removePin(PinnedItem.Type.END_ROUTE_FLAG);
-				dataManager.pinItemList.Add(new PinnedItem(301, coord, PinnedItem.Type.END_ROUTE_FLAG, 0));
+				dataManager.pinItemList.Add(new PinnedItem(Consts.END_FLAG, coord, PinnedItem.Type.END_ROUTE_FLAG, 0));
 				mapItem.PaintMapItem();
 			}
 		}
@@ -1589,8 +1588,8 @@ namespace com.renvavo.amaze.screens
 			}
 			catch (Exception) { }
 
-			addRoutePin(300);
-			addRoutePin(301);
+			addRoutePin(Consts.START_FLAG);
+			addRoutePin(Consts.END_FLAG);
 
 			AmazeDataObject[] favorites;
 
@@ -1607,8 +1606,7 @@ namespace com.renvavo.amaze.screens
 							if (favorites[i] != null && favorites[i].getObject() != null && ((GeoItem)favorites[i].getObject()).getCoordinate() != null)
 							{
 								coord = ((GeoItem)favorites[i].getObject()).getCoordinate();
-								// -700 is the id used for all favourite pins.
-								dataManager.pinItemList.Add(new PinnedItem(-700, coord, PinnedItem.Type.FAVORITE_PIN, 0));
+								dataManager.pinItemList.Add(new PinnedItem(Consts.FAVORITE_UNIQUE, coord, PinnedItem.Type.FAVORITE_PIN, 0));
 							}
 						}
 					}
@@ -2407,12 +2405,12 @@ namespace com.renvavo.amaze.screens
 					break;
 				case ShortcutMenuItem.MID_SRC:
 					dataManager.sourceGeoItem = getSelectedGeoItem(Consts.whatSelectedItem.MIDDLE_MENU);
-					addRoutePin(300);
+					addRoutePin(Consts.START_FLAG);
 					ShortcutMenuItem.getInstance().updateShortcutMenuStatus(false, true);
 					break;
 				case ShortcutMenuItem.MID_DST:
 					dataManager.destGeoItem = getSelectedGeoItem(Consts.whatSelectedItem.MIDDLE_MENU);
-					addRoutePin(301);
+					addRoutePin(Consts.END_FLAG);
 					screen.switchToNextScreen(MainFSM.SCREENS.SCREEN_ROUTE);
 					break;
 					case ShortcutMenuItem.MID_CALL:

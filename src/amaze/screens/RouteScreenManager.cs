@@ -317,7 +317,7 @@ namespace com.renvavo.amaze.screens
                         // At most one start flag is kept: the old pin is removed before the new
                         // one is added.
                         dataManager.removePin(PinnedItem.Type.START_ROUTE_FLAG);
-                        this.dataManager.pinItemList.Add(new PinnedItem(300, this.dataManager.sourceGeoItem.coord, PinnedItem.Type.START_ROUTE_FLAG, 0));
+                        this.dataManager.pinItemList.Add(new PinnedItem(Consts.START_FLAG, this.dataManager.sourceGeoItem.coord, PinnedItem.Type.START_ROUTE_FLAG, 0));
                     }
                 }
                 else if (thisLogicResult.FieldIndication == ListActionScreenManager.SET_AS_DESTINATION)
@@ -328,7 +328,7 @@ namespace com.renvavo.amaze.screens
                         this.dataManager.destGeoItem = destGeoItem;
                         // At most one end flag is kept, in the same way as the start flag.
                         dataManager.removePin(PinnedItem.Type.END_ROUTE_FLAG);
-                        this.dataManager.pinItemList.Add(new PinnedItem(301, this.dataManager.destGeoItem.coord, PinnedItem.Type.END_ROUTE_FLAG, 0));
+                        this.dataManager.pinItemList.Add(new PinnedItem(Consts.END_FLAG, this.dataManager.destGeoItem.coord, PinnedItem.Type.END_ROUTE_FLAG, 0));
                     }
                 }
             }
@@ -345,7 +345,7 @@ namespace com.renvavo.amaze.screens
                 {
                     dataManager.sourceGeoItem.setCoordinate(dataManager.getGpsCoord());
                     dataManager.removePin(PinnedItem.Type.START_ROUTE_FLAG);
-                    this.dataManager.pinItemList.Add(new PinnedItem(300, this.dataManager.sourceGeoItem.coord, PinnedItem.Type.START_ROUTE_FLAG, 0));
+                    this.dataManager.pinItemList.Add(new PinnedItem(Consts.START_FLAG, this.dataManager.sourceGeoItem.coord, PinnedItem.Type.START_ROUTE_FLAG, 0));
                 }
                 sP.setString(AmazeDictionary.get("GPSPos"));
                 sP.setObject(dataManager.sourceGeoItem);

@@ -72,7 +72,7 @@ namespace com.renvavo.amaze.screens
             dataManager.sourceGeoItem = geoItem;
             if (geoItem != null)
             {
-                setRoutePin(dataManager, geoItem, 300, PinnedItem.Type.START_ROUTE_FLAG);
+                setRoutePin(dataManager, geoItem, Consts.START_FLAG, PinnedItem.Type.START_ROUTE_FLAG);
             }
             MainFSM.getInstance().switchScreen(MainFSM.SCREENS.SCREEN_ROUTE);
         }
@@ -86,7 +86,7 @@ namespace com.renvavo.amaze.screens
             dataManager.destGeoItem = geoItem;
             if (geoItem != null)
             {
-                setRoutePin(dataManager, geoItem, 301, PinnedItem.Type.END_ROUTE_FLAG);
+                setRoutePin(dataManager, geoItem, Consts.END_FLAG, PinnedItem.Type.END_ROUTE_FLAG);
             }
             MainFSM.getInstance().switchScreen(MainFSM.SCREENS.SCREEN_ROUTE);
         }
@@ -337,8 +337,8 @@ namespace com.renvavo.amaze.screens
         {
             MainFSM mainFsm = MainFSM.getInstance();
             DataManager dataManager = mainFsm.m_dataManager;
-            setRoutePin(dataManager, dataManager.sourceGeoItem, 300, PinnedItem.Type.START_ROUTE_FLAG);
-            setRoutePin(dataManager, dataManager.destGeoItem, 301, PinnedItem.Type.END_ROUTE_FLAG);
+            setRoutePin(dataManager, dataManager.sourceGeoItem, Consts.START_FLAG, PinnedItem.Type.START_ROUTE_FLAG);
+            setRoutePin(dataManager, dataManager.destGeoItem, Consts.END_FLAG, PinnedItem.Type.END_ROUTE_FLAG);
             if (dataManager.userSettings.DisplayRouteSettings == 1)
             {
                 mainFsm.switchScreen(MainFSM.SCREENS.SCREEN_ROUTE_SETTINGS_BEFORE_NAV);

@@ -598,13 +598,13 @@ namespace com.renvavo.amaze.uiitems
                         item.setSystemObjectDescription("TRouteSrcFromMap");
                         msm.dataManager.sourceGeoItem = item;
                         //before selecting the destination, addded in case that destination is empty in route line screen
-                        msm.addRoutePin(300);
+                        msm.addRoutePin(Consts.START_FLAG);
                         consumed = true;
                         break;
                     case MapItem.mapCenterActionTypes.SelectAsDst:
                         item.setSystemObjectDescription("TRouteDstFromMap");
                         msm.dataManager.destGeoItem = item;
-                        msm.addRoutePin(301);
+                        msm.addRoutePin(Consts.END_FLAG);
                         screenId = MainFSM.SCREENS.SCREEN_ROUTE;
                         consumed = true;
                         break;
