@@ -34,12 +34,12 @@ namespace com.renvavo.amaze.engine
                 public const int OBJECT_FIELD_24 = Advertisement.ADV_GEO_OBJECT_ID;
 
                 // Slots of getEnabled, in the order its callers read them.
-                public const int ADV_MENU_DESCRIPTION = 0;
+                public const int ADV_MENU_CALL = 0;
                 public const int ADV_MENU_MAP = 1;
                 public const int ADV_MENU_VIDEO = 2;
                 public const int ADV_MENU_SOUND = 3;
                 public const int ADV_MENU_BROWSER = 4;
-                public const int ADV_MENU_PUBLISHER = 5;
+                public const int ADV_MENU_DESCRIPTION = 5;
                 public const int ADV_MENU_LENGTH = 6;
             }
         }
@@ -847,19 +847,19 @@ namespace com.renvavo.amaze.engine
         public static bool[] getEnabled(Advertisement advItem)
         {
             bool[] enabled = new bool[Response.OBJECT_FIELDS.ADV_MENU_LENGTH] {
-                false,//description
+                false,//call
                 false,//map
                 false,//video
                 false,//sound
                 false,//browser
-                false //publisher
+                false //description
             };
-            enabled[Response.OBJECT_FIELDS.ADV_MENU_DESCRIPTION] = !StringUtils.isEmpty(advItem.getField(Response.OBJECT_FIELDS.OBJECT_FIELD_7), true);
+            enabled[Response.OBJECT_FIELDS.ADV_MENU_CALL] = !StringUtils.isEmpty(advItem.getField(Response.OBJECT_FIELDS.OBJECT_FIELD_7), true);
             enabled[Response.OBJECT_FIELDS.ADV_MENU_MAP] = advItem.getCoordinate() != null;
             enabled[Response.OBJECT_FIELDS.ADV_MENU_VIDEO] = !StringUtils.isEmpty(advItem.getField(Response.OBJECT_FIELDS.OBJECT_FIELD_10), true);
             enabled[Response.OBJECT_FIELDS.ADV_MENU_SOUND] = !StringUtils.isEmpty(advItem.getField(Response.OBJECT_FIELDS.OBJECT_FIELD_8), true);
             enabled[Response.OBJECT_FIELDS.ADV_MENU_BROWSER] = !StringUtils.isEmpty(advItem.getField(Response.OBJECT_FIELDS.OBJECT_FIELD_12), true);
-            enabled[Response.OBJECT_FIELDS.ADV_MENU_PUBLISHER] = !StringUtils.isEmpty(advItem.getField(Response.OBJECT_FIELDS.OBJECT_FIELD_2), true); 
+            enabled[Response.OBJECT_FIELDS.ADV_MENU_DESCRIPTION] = !StringUtils.isEmpty(advItem.getField(Response.OBJECT_FIELDS.OBJECT_FIELD_2), true); 
             
             return enabled;
         }
