@@ -850,7 +850,7 @@ namespace com.renvavo.amaze.engine
 				if (responseCategory == 0) {
 					error = new LLPError(llpTok);
 				}
-				else if (responseCategory == 1) //BUG 55 Message
+				else if (responseCategory == 1) // Message
 				{
 					error = new LLPError(-1, -1, null);
 				}
@@ -1264,14 +1264,13 @@ namespace com.renvavo.amaze.engine
 					
 					itemsArray[i].setField(16, llpTok.nextString());
 					
-					// BUG 121
 					//resultset comparison
 					itemsArray[i].setField(17, (llpTok.nextString()));
 					
 					if (!analysisIsOK) {
 						itemsArray[i] = null;
 					}
-                    //Bug 349: when user doesn't enter street but only city name,
+                    // When user doesn't enter street but only city name,
                     // the streetid has empty value and the Geocode doen't
                     // (More information can follow other requests than a search: then there is
                     // no search query to take them from.)
@@ -1285,7 +1284,6 @@ namespace com.renvavo.amaze.engine
                         {
                             itemsArray[i].setCountry(resultGeoItem.getField(0));
                         }
-                        //Bug 349:
                         if (StringUtils.isEmpty(itemsArray[i].getField(1)))
                         {
                             itemsArray[i].setStateKey(resultGeoItem.getField(1));
@@ -1895,7 +1893,7 @@ namespace com.renvavo.amaze.engine
 
 			sb.Append(dataManager.userSettings.UseFerries).Append("#");
 
-            //Bug 337: Include Avoid/Accept restricted while routing
+            // Include Avoid/Accept restricted while routing
             sb.Append(MainFSM.getInstance().m_dataManager.userSettings.RestrictedAreaUse).Append("#");
             
 			sb.Append(iInstructionsType + "#");
