@@ -3842,13 +3842,13 @@ namespace com.renvavo.amaze.engine
 
         private string getDifferentScreenOrientationSponsorshipURL(string url)
         {
-            string portraitksk = getSponsorship(true, false).getField(Advertisement.FIELD__PORTRAIT_SPONSORSHIP_URL);
-            string landscapeksk = m_sponsorhipDI.getField(Advertisement.FIELD__LANDSCAPE_SPONSORSHIP_URL);
-            if (url.Equals(portraitksk))
+            string portraitUrl = getSponsorship(true, false).getField(Advertisement.FIELD__PORTRAIT_SPONSORSHIP_URL);
+            string landscapeUrl = m_sponsorhipDI.getField(Advertisement.FIELD__LANDSCAPE_SPONSORSHIP_URL);
+            if (url.Equals(portraitUrl))
             {
-                return landscapeksk;
+                return landscapeUrl;
             }
-            return portraitksk;
+            return portraitUrl;
         }
 
         //notify the system that a request for the image url failed
