@@ -6,8 +6,6 @@ using com.renvavo.amaze.multimedia.audio;
 
 using com.renvavo.util;
 
-using ParsedResponse = com.renvavo.amaze.engine.ParsedResponse;
-
 namespace com.renvavo.amaze.engine
 {
     public class AdvertisementManager
