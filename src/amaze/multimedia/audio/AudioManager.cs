@@ -469,10 +469,10 @@ namespace com.renvavo.amaze.multimedia.audio
          if ( hr != 0 )
             return;
 
-			if ( nVolume != -10000) 
+			if ( nVolume != VOLUME_SHAPE_SILENT) 
 			{
 			   savedVolume = nVolume;
-			   nVolume = -10000;
+			   nVolume = VOLUME_SHAPE_SILENT;
 			} 
 			else
 			   nVolume = savedVolume ;
