@@ -1885,8 +1885,7 @@ namespace com.renvavo.amaze.screens
 
 		public bool usedMouseUp(int x, int y)
 		{
-			bool used = false;
-			return used;
+			return false;
 		}
 
 		public override void handleResponseFromMessage(int typeToHandle)
