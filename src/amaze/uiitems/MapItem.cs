@@ -67,7 +67,7 @@ namespace com.renvavo.amaze.uiitems
 
         private bool animate;
 
-        // story 54470: support long press menu on the map
+        // Support long press menu on the map
         private MapScreenManager parent;
         private ContextMenu onMapMenu;
         private MenuItem menuNavigateHere;
@@ -78,7 +78,7 @@ namespace com.renvavo.amaze.uiitems
         private MenuItem menuShowNearestCamera;
         private MenuItem menuClose;
         private Coord longPressCoord;
-        //story 57490: "Nearest camera" feature
+        // "Nearest camera" feature
         private Timer onMapMenuTimer;
         private System.ComponentModel.IContainer components;
         /// <summary>
@@ -98,7 +98,7 @@ namespace com.renvavo.amaze.uiitems
             InitializeComponent();
             buildMenu();
             updateMap(map, width, height, bRotate, true);
-            //story 57490: "Nearest camera" feature, timer shows the on map menu
+            // "Nearest camera" feature, timer shows the on map menu
             onMapMenuTimer = new Timer();
             onMapMenuTimer.Interval = ON_MAP_MENU_TIMER_INTERVAL_IN_MILISECONDS;
             onMapMenuTimer.Tick += new System.EventHandler(this.onMapMenuTimer_Tick);
@@ -129,7 +129,7 @@ namespace com.renvavo.amaze.uiitems
             menuAddToFav.Text = AmazeDictionary.get("AddToFavorit"); // "Add to favorites"
             menuAddToFav.Click += new EventHandler(this.menuAddToFav_Click);
             this.onMapMenu.MenuItems.Add(menuAddToFav);
-            //story 57490: "Nearest camera" feature
+            // "Nearest camera" feature
             menuShowNearestCamera = new MenuItem();
             menuShowNearestCamera.Text = AmazeDictionary.get("updateSpeedTraps"); // "Show nearest camera"
             menuShowNearestCamera.Click += new EventHandler(this.menuShowNearestCamera_Click);
@@ -198,7 +198,7 @@ namespace com.renvavo.amaze.uiitems
             this.gpMarkerItem.paintItemContent(bufferG);
             this.map.paintScale(bufferG);
 
-            // story 60005: draw credits from center. this is also in route line screen
+            // Draw credits from center. this is also in route line screen
             bool isTBT = mainFsm1.m_dataManager.isTbtRunning();
             //don't repaint credits in tbt
 
@@ -218,7 +218,7 @@ namespace com.renvavo.amaze.uiitems
                 }
             }
 
-            // story 52933: if flag is on, show cursor as floating object
+            // If flag is on, show cursor as floating object
             if (this.showCursor)
             {
                 // The cross is 2 * cursorSize pixels on each axis. cursorSize scales with width,
@@ -229,10 +229,9 @@ namespace com.renvavo.amaze.uiitems
                 bufferG.DrawLine(crossLine, this.m_iFloatingCursorX, this.m_iFloatingCursorY - MapItem.cursorSize, this.m_iFloatingCursorX, this.m_iFloatingCursorY + MapItem.cursorSize);
                 crossLine.Dispose();
             }
-            // story 81482:
             this.gpsStateIcon.paintItemContent(bufferG);
 
-            // story 48139: "Between 2 Points" feature 
+            // "Between 2 Points" feature 
             MapScreenManager parent = null;
 
             //for double click on the screen view tbt screen
@@ -254,7 +253,7 @@ namespace com.renvavo.amaze.uiitems
             catch (Exception) { }
 
 
-            //story 78811: show shortcuts menu button
+            // Show shortcuts menu button
             if (!ShortcutMenuItem.getInstance().Open)
             {
                 Image shortcutBtnImage = ShortcutMenuItem.getInstance().getShortcutMenuButton();
@@ -358,7 +357,7 @@ namespace com.renvavo.amaze.uiitems
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            // story 78811: check if shortcut menu open button was pressed
+            // Check if shortcut menu open button was pressed
             if (this.wasShortcutMenuButtonPressed(e.X, e.Y))
             {
                 ShortcutMenuItem shortcutMenu = ShortcutMenuItem.getInstance();
@@ -377,7 +376,7 @@ namespace com.renvavo.amaze.uiitems
                 this.ContextMenu = null;
             }
 
-            // story 57490: timer shows the on map menu
+            // Timer shows the on map menu
             if (!ShortcutMenuItem.getInstance().Open)
                 onMapMenuTimer.Enabled = true;
         }
@@ -415,7 +414,7 @@ namespace com.renvavo.amaze.uiitems
         protected override void OnMouseUp(MouseEventArgs e)
         {
             map.pointerReleased(e.X, e.Y);
-            // story 57490: stop the on map menu timer
+            // Stop the on map menu timer
             onMapMenuTimer.Enabled = false;
             this.ContextMenu = null;
         }
@@ -453,7 +452,6 @@ namespace com.renvavo.amaze.uiitems
                 // 13 is the key value of Enter. It opens the shortcut menu in the same way as
                 // tapping its button, but its first status argument differs.
                 case 13: //enter
-                    // story 78811
                     ShortcutMenuItem.getInstance().updateShortcutMenuStatus(true, false);
                     ShortcutMenuItem.getInstance().Focus();
                     ShortcutMenuItem.getInstance().BringToFront();
@@ -498,7 +496,6 @@ namespace com.renvavo.amaze.uiitems
             int offsetY = (int)(((float)map.originHeight / 2 - (float)y) * map.meterPerPixel);
             // This mutates longPressCoord, the object returned by getMapCenter, in place.
             map.offsetCoord(longPressCoord, offsetX, offsetY, isHighScale);
-            //story 80103
             if (isHighScale)
             {
                 // At high scale the offset coordinate is converted from grid to UTM, so the stored
@@ -520,7 +517,7 @@ namespace com.renvavo.amaze.uiitems
 
         private void onMapMenu_Popup(object sender, EventArgs e)
         {
-            //story 57490: "Nearest camera" feature (2001000: show speed traps action code)
+            // "Nearest camera" feature (2001000: show speed traps action code)
             if (MainFSM.getInstance().m_dataManager.isFunctionalitySupported(2001000) != -1)
             {
                 // The item is enabled only when the user setting value is exactly 1.
@@ -555,13 +552,13 @@ namespace com.renvavo.amaze.uiitems
             handleMenuAction(MapItem.mapCenterActionTypes.AddToFav);
         }
 
-        //story 57490: "Nearest camera" feature
+        // "Nearest camera" feature
         private void menuShowNearestCamera_Click(object sender, EventArgs e)
         {
             handleMenuAction(MapItem.mapCenterActionTypes.ShowNearestCamera);
         }
 
-        //story 59889: "Send position via SMS"
+        // "Send position via SMS"
         private void menuSendViaSMS_Click(object sender, EventArgs e)
         {
             handleMenuAction(MapItem.mapCenterActionTypes.SendViaSMS);
@@ -620,7 +617,7 @@ namespace com.renvavo.amaze.uiitems
                         consumed = true; // May not be an error - might be a duplication from favorites etc.
                         break;
                     case MapItem.mapCenterActionTypes.ShowNearestCamera:
-                        //story 57490: "Nearest camera" feature
+                        // "Nearest camera" feature
                         if (msm.dataManager.isFunctionalitySupported(2001000) == 1)
                         {
                             msm.dataManager.addNewSpeedTrapsRequest(true, this.longPressCoord);

@@ -146,7 +146,7 @@ namespace com.renvavo.amaze.uiitems
                 return OnMapImage.shadowPin;
             }
             else if (type == 7)
-            { // story 68165: accident has no shadow
+            { // Accident has no shadow
                 return null;
             }
             else
