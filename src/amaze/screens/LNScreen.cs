@@ -1602,8 +1602,7 @@ namespace com.renvavo.amaze.screens
       if (measureGraphics == null)
       {
         measureBitmap = new Bitmap(25, 25);
-        Image forDraw = measureBitmap;
-        measureGraphics = Graphics.FromImage(forDraw);
+        measureGraphics = Graphics.FromImage(measureBitmap);
       }
       return measureGraphics;
     }

@@ -112,7 +112,7 @@ namespace com.renvavo.amaze.screens
             {// registration wanted => in order to not be blocked, prepare tbt to receive registration
                 // The button is disabled so that a repeated press cannot queue a second
                 // provisioning request while the wait message is shown.
-                this.screen.getControl(fieldIndexRegisterButton).Enabled = false;
+                this.screen.SetEnabledControl(fieldIndexRegisterButton, false, Consts.NO_CONTAINER_INDEX);
 
                 // Display second wait message
                 const int timerWaitMinutesRegTbt = 10;
