@@ -218,8 +218,8 @@ namespace com.renvavo.amaze.engine
 				catch (System.Exception ex)
 				{
 				}
+				commRequest = (CommRequest) this.requestQueue[indexOfAddedElement];
 			}
-			commRequest = (CommRequest) this.requestQueue[indexOfAddedElement];
 			return indexOfAddedElement;
 		}
 
