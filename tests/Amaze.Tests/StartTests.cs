@@ -80,6 +80,39 @@ namespace Amaze.Tests
             Assert.True(App.waitFor(() => answered, 10));
             Assert.True(App.waitForScreen(MainFSM.SCREENS.SCREEN_MAIN_MENU, 10));
         }
+
+        class CountingTask : LNTimerTask
+        {
+            public volatile int ticks;
+            public bool fails;
+
+            public void timerTaskTick()
+            {
+                ticks++;
+                if (fails)
+                {
+                    throw new System.InvalidOperationException();
+                }
+            }
+        }
+
+        [Fact]
+        public void ATimerTaskThatThrowsLosesOnlyItsOwnTick()
+        {
+            // The program's own tasks (screens, messages) run on this timer after any other task.
+            CountingTask failing = new CountingTask { fails = true };
+            CountingTask counting = new CountingTask();
+            LNTimer.getInstance().addTask(failing, 100, -1);
+            LNTimer.getInstance().addTask(counting, 100, 3);
+            try
+            {
+                Assert.True(App.waitFor(() => counting.ticks == 3, 10), "ticks: " + counting.ticks);
+            }
+            finally
+            {
+                LNTimer.getInstance().removeTaskAndVerify(failing);
+            }
+        }
     }
 }
 

@@ -61,6 +61,7 @@ namespace com.renvavo.infra.lntimer
                 ThreadStart animationFunction = new ThreadStart(run);
                 animationThread = new Thread(animationFunction);
                 animationThread.Priority = ThreadPriority.Lowest;
+                animationThread.IsBackground = true;
                 try
                 {
                     animationThread.Start();
@@ -96,19 +97,33 @@ namespace com.renvavo.infra.lntimer
                 {
                     DateTime dt = System.DateTime.Now;
                     startTime = dt.Ticks / 10000;
-                    for (int i = 0; i < tasks.Count; i++)
+                    // The ticks run on a copy, so other threads may add or remove tasks meanwhile
+                    // and a tick may wait on such a thread.
+                    ArrayList pass;
+                    lock (tasks.SyncRoot)
                     {
-                        if (tasks[i] != null)
+                        pass = (ArrayList)tasks.Clone();
+                    }
+                    for (int i = 0; i < pass.Count; i++)
+                    {
+                        if (pass[i] != null)
                         {
-                            ((LNTimerTaskWrapper)tasks[i]).step += delay;
-                            if (((LNTimerTaskWrapper)tasks[i]).step >= ((LNTimerTaskWrapper)tasks[i]).delay &&
-                                ((LNTimerTaskWrapper)tasks[i]).tickCounter != 0)
+                            ((LNTimerTaskWrapper)pass[i]).step += delay;
+                            if (((LNTimerTaskWrapper)pass[i]).step >= ((LNTimerTaskWrapper)pass[i]).delay &&
+                                ((LNTimerTaskWrapper)pass[i]).tickCounter != 0)
                             {
-                                ((LNTimerTaskWrapper)tasks[i]).step -= ((LNTimerTaskWrapper)tasks[i]).delay;
-                                ((LNTimerTaskWrapper)tasks[i]).tickCounter--;
-                                if (((LNTimerTaskWrapper)tasks[i]).task != null)
+                                ((LNTimerTaskWrapper)pass[i]).step -= ((LNTimerTaskWrapper)pass[i]).delay;
+                                ((LNTimerTaskWrapper)pass[i]).tickCounter--;
+                                if (((LNTimerTaskWrapper)pass[i]).task != null)
                                 {
-                                    ((LNTimerTaskWrapper)tasks[i]).task.timerTaskTick();
+                                    // A failing task loses only its own tick.
+                                    try
+                                    {
+                                        ((LNTimerTaskWrapper)pass[i]).task.timerTaskTick();
+                                    }
+                                    catch (Exception)
+                                    {
+                                    }
                                 }
                             }
                         }
@@ -117,13 +132,16 @@ namespace com.renvavo.infra.lntimer
                     // Finished tasks are removed after all ticks, so a removal never shifts the
                     // list during the tick pass. Removing at i still skips the next entry until
                     // the following pass.
-                    for (int i = 0; i < tasks.Count; i++)
+                    lock (tasks.SyncRoot)
                     {
-                        if (tasks[i] != null)
+                        for (int i = 0; i < tasks.Count; i++)
                         {
-                            if (((LNTimerTaskWrapper)tasks[i]).tickCounter == 0)
+                            if (tasks[i] != null)
                             {
-                                removeTask(i);
+                                if (((LNTimerTaskWrapper)tasks[i]).tickCounter == 0)
+                                {
+                                    removeTask(i);
+                                }
                             }
                         }
                     }
@@ -193,13 +211,19 @@ namespace com.renvavo.infra.lntimer
         /// </summary>
         public void cleanTasks()
         {
-            for (int i = 0; i < tasks.Count; i++)
-                tasks[i] = null;
+            lock (tasks.SyncRoot)
+            {
+                for (int i = 0; i < tasks.Count; i++)
+                    tasks[i] = null;
+            }
         }
 
         public void addTask(LNTimerTask task, int delay, int tickCounter)
         {
-            tasks.Add(new LNTimerTaskWrapper(task, delay, tickCounter));
+            lock (tasks.SyncRoot)
+            {
+                tasks.Add(new LNTimerTaskWrapper(task, delay, tickCounter));
+            }
         }
 
         /// <summary>
@@ -208,24 +232,33 @@ namespace com.renvavo.infra.lntimer
         /// </summary>
         public void addTaskAndVerify(LNTimerTask task, int delay, int tickCounter)
         {
-            int index = findTask(task);
-            if (index < 0) {
-                addTask(task, delay, tickCounter);
+            lock (tasks.SyncRoot)
+            {
+                int index = findTask(task);
+                if (index < 0) {
+                    addTask(task, delay, tickCounter);
+                }
             }
         }
 
         public void removeTask(LNTimerTask task)
         {
-            int taskIndex = findTask(task);
-            removeTask(taskIndex);
+            lock (tasks.SyncRoot)
+            {
+                int taskIndex = findTask(task);
+                removeTask(taskIndex);
+            }
         }
 
         public void removeTaskAndVerify(LNTimerTask task)
         {
-            int taskIndex = findTask(task);
-            if (taskIndex > -1)
+            lock (tasks.SyncRoot)
             {
-                removeTask(taskIndex);
+                int taskIndex = findTask(task);
+                if (taskIndex > -1)
+                {
+                    removeTask(taskIndex);
+                }
             }
         }
 
