@@ -97,6 +97,7 @@ namespace com.renvavo.amaze.engine
 			thisThread = new System.Threading.Thread(threadStart);
 			// Lowest priority keeps network work from starving the UI thread.
 			thisThread.Priority = System.Threading.ThreadPriority.Lowest;
+			thisThread.IsBackground = true;
 			
 			try
 			{

@@ -203,6 +203,7 @@ namespace com.renvavo.amaze.multimedia.audio
 				System.Threading.ThreadStart starter = new System.Threading.ThreadStart(this.run);
 				thisThread = new System.Threading.Thread( starter);
 				thisThread.Priority = System.Threading.ThreadPriority.Lowest;
+				thisThread.IsBackground = true;
 				try	
 				{
 					thisThread.Start();
