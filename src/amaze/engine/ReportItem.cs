@@ -93,9 +93,11 @@ namespace com.renvavo.amaze.engine
 		/// <param name="reportItemDelimitedString"> the delimited string</param>
 		protected ReportItem(string reportItemDelimitedString)
 		{
-			// Tokens 0 and 1 are providerId and id, which are skipped here, so the fields begin at
-			// token 2. providerId, id and type are not restored.
+			// Tokens 0 and 1 are providerId and id, so the fields begin at token 2. The type is
+			// not in the string and is not restored.
 			string[] tokens = StringUtils.tokenizeStringByDelimeter(reportItemDelimitedString, '^');
+			this.providerId = byte.Parse(tokens[0]);
+			this.id = long.Parse(tokens[1]);
 			this.values = new long[dataLength];
 			for (int i = 0; i < dataLength; i++)
 			{
