@@ -442,7 +442,10 @@ namespace com.renvavo.infra.ui
 
     private void finishExposing()
     {
-      ((Exposed)exposedObjects[0]).finishExposing();
+      for (int idx = 0; idx < exposedObjects.Count; idx++)
+      {
+        ((Exposed)exposedObjects[idx]).finishExposing();
+      }
     }
 
     private void initContextMenuItems()
