@@ -99,7 +99,8 @@ namespace Amaze.Tests
         [Fact]
         public void ATimerTaskThatThrowsLosesOnlyItsOwnTick()
         {
-            // The program's own tasks (screens, messages) run on this timer after any other task.
+            // The program's own tasks (screens, messages) share this timer; the failing task is added
+            // before the counting one, so without its own catch it would stop it.
             CountingTask failing = new CountingTask { fails = true };
             CountingTask counting = new CountingTask();
             LNTimer.getInstance().addTask(failing, 100, -1);
